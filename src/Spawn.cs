@@ -1,0 +1,16 @@
+using System;
+using UnityEngine;
+
+using Random = UnityEngine.Random;
+
+public class Spawn : MonoBehaviour
+{
+    
+    public int m_Team;
+
+    public void Awake()
+    {
+        GetComponent<MeshRenderer>().enabled = false;
+    }
+
+}
