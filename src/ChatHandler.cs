@@ -125,9 +125,9 @@ public class ChatHandler : MonoBehaviour {
 		Team p2team = PhotonCustomPropertiesHelper.GetPlayerTeam(PhotonPlayer.Find(p_PlayerID));
 
 		Color32 colorType = (Color32)DefaultSettings.ChatColors[DefaultSettings.ChatNeutralColor];
-		if (p2team != Team.Null)
+		if (p2team != Team.none)
 		{
-			if (myTeam == p2team || (myTeam == Team.Null && p2team == Team.prop))
+			if (myTeam == p2team || (myTeam == Team.none && p2team == Team.prop))
 			{
 				colorType = (Color32)DefaultSettings.ChatColors[DefaultSettings.ChatAllyColor];
 			}

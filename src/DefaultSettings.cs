@@ -4,10 +4,6 @@ public enum PLATFORM_MODE{
 	REDUCE,
 	MOBILE
 }
-public enum BuildPlatform {
-	Android,
-	iOS
-}
 
 /// <summary>
 /// Static tuning values, ids and links shared by the whole game; read at type initialisation.

@@ -256,8 +256,8 @@ public class EveryplayOverlayHandler : MonoBehaviour, TouchAction
 		// Keeps the collider inside the parent's bounds. The collider centre sits at position plus
 		// offset, so the offset is subtracted. A parent min x of -5, extents 1 and offset 0.2 give
 		// a min x of -4.2.
-		Vector3 l_Min = m_ParentOverlay.bounds.min + m_Holder.GetComponent<BoxCollider2D>().bounds.extents - m_Holder.GetComponent<BoxCollider2D>().offset;
-		Vector3 l_Max = m_ParentOverlay.bounds.max - m_Holder.GetComponent<BoxCollider2D>().bounds.extents - m_Holder.GetComponent<BoxCollider2D>().offset;
+		Vector3 l_Min = m_ParentOverlay.bounds.min + m_Holder.GetComponent<BoxCollider2D>().bounds.extents - (Vector3)m_Holder.GetComponent<BoxCollider2D>().offset;
+		Vector3 l_Max = m_ParentOverlay.bounds.max - m_Holder.GetComponent<BoxCollider2D>().bounds.extents - (Vector3)m_Holder.GetComponent<BoxCollider2D>().offset;
 
 		Vector3 l_Pos = m_Holder.transform.position;
 		l_Pos.x = Mathf.Clamp (l_Pos.x, l_Min.x, l_Max.x);

@@ -288,7 +288,7 @@ public class FacebookHandler : MonoBehaviour {
         } else if(compareVersion == 1) {
             // I have a newer version
             AlertHandler.Instance.Open("The host runs an older version of the game", "OK", null, 1.0f);
-            AlertHandler.Instance.m_GreenButton.clickedDelegate = () => { AlertHandler.Instance.ButtonClose(); };
+            AlertHandler.Instance.m_GreenButton.clickedDelegate = (b) => { AlertHandler.Instance.ButtonClose(b); };
         }
     }
 

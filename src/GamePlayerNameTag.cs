@@ -99,7 +99,7 @@ public class GamePlayerNameTag : MonoBehaviour
             m_FlagRenderer.transform.position = position;
         }                       
         // While the local player has no team, every tag is drawn neutral.
-        if(PhotonCustomPropertiesHelper.GetPlayerTeam(PhotonNetwork.player) != Team.None)
+        if(PhotonCustomPropertiesHelper.GetPlayerTeam(PhotonNetwork.player) != Team.none)
         {
             if(PhotonCustomPropertiesHelper.IsPlayerInMyTeam(_actor))
             {

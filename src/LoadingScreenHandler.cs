@@ -21,7 +21,7 @@ public class LoadingScreenHandler : MonoBehaviour
         MoPubManager.OnInterstitialDismissedEvent += InterstitialDismissed;
 
         var nextLevel = Level.Smalltown;
-        if (Preferences.Instance != null && Preferences.Instance.WantedLevel != Level.Lobby)
+        if (Preferences.Instance != null && Preferences.Instance.WantedLevel != Level.None)
         {
             nextLevel = Preferences.Instance.WantedLevel;
         }

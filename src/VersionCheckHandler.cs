@@ -1,6 +1,5 @@
 using System.Collections;
 using Hunts4Props.Controllers.Misc;
-using Hunts4Props.Controllers.Models;
 using SimpleJSON;
 using UnityEngine;
 

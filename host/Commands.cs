@@ -1,0 +1,166 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+
+/// <summary>The player's commands: input and time fed to the engine, and what the screen shows.</summary>
+public static class Commands
+{
+    public static void Run(string line)
+    {
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string rest = line.Substring(words[0].Length).Trim();
+        switch (words[0])
+        {
+            case "tap":
+                Press(Point(rest), Vector2.zero, 0);
+                break;
+            case "hold":
+                Press(Point(words[1]), Vector2.zero, Number(words[2]));
+                break;
+            case "drag":
+                Press(Point(words[1]), new Vector2(Number(words[2]), Number(words[3])), Number(words[4]));
+                break;
+            case "type":
+            case "cancel":
+                TouchScreenKeyboard keyboard = TouchScreenKeyboard.Current;
+                if (keyboard == null)
+                {
+                    throw new ArgumentException("no keyboard is open");
+                }
+                if (words[0] == "type")
+                {
+                    keyboard.text = rest;
+                    Engine.Frame();
+                }
+                else
+                {
+                    keyboard.wasCanceled = true;
+                }
+                keyboard.active = false;
+                Engine.Frame();
+                break;
+            case "back":
+                Engine.Keys.Add(KeyCode.Escape);
+                Engine.Frame();
+                Engine.Keys.Remove(KeyCode.Escape);
+                Engine.Frame();
+                break;
+            case "network":
+                Engine.Reachability = words[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                Engine.Frame();
+                break;
+            case "wait":
+                Wait(Number(words[1]));
+                break;
+            case "show":
+                Show();
+                break;
+            default:
+                throw new ArgumentException("unknown command " + words[0]);
+        }
+    }
+
+    private static float Number(string word)
+    {
+        return float.Parse(word, CultureInfo.InvariantCulture);
+    }
+
+    public static void Wait(float seconds)
+    {
+        for (float t = 0; t < seconds - 0.001f; t += Engine.FrameTime)
+        {
+            Engine.Frame();
+        }
+    }
+
+    /// <summary>Press, move by delta, hold for the seconds given and release, a frame a phase.</summary>
+    private static void Press(Vector2 at, Vector2 delta, float seconds)
+    {
+        Touch(at, TouchPhase.Began);
+        if (delta.x != 0 || delta.y != 0)
+        {
+            at = new Vector2(at.x + delta.x, at.y + delta.y);
+            Touch(at, TouchPhase.Moved);
+        }
+        for (float t = 0; t < seconds - 0.001f; t += Engine.FrameTime)
+        {
+            Touch(at, TouchPhase.Stationary);
+        }
+        Touch(at, TouchPhase.Ended);
+    }
+
+    private static void Touch(Vector2 at, TouchPhase phase)
+    {
+        Engine.Touches.Clear();
+        Engine.Touches.Add(new Touch { fingerId = 0, phase = phase, position = at });
+        Engine.Frame();
+        Engine.Touches.Clear();
+    }
+
+    /// <summary>The screen point of a NAME (its collider's centre) or of "X,Y".</summary>
+    private static Vector2 Point(string name)
+    {
+        string[] xy = name.Split(',');
+        if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x))
+        {
+            return new Vector2(x, Number(xy[1]));
+        }
+        List<GameObject> found = Engine.SceneObjects().Where(o => o.activeInHierarchy && (o.name == name || Path(o) == name || Path(o).EndsWith("/" + name))).ToList();
+        if (found.Count != 1)
+        {
+            List<GameObject> near = Engine.SceneObjects().Where(o => o.activeInHierarchy && o.name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            throw new ArgumentException((found.Count == 0 ? "nothing active is named " : "more than one object is named ") + name + "; candidates: " + string.Join(", ", (found.Count > 0 ? found : near).Select(Path)));
+        }
+        GameObject target = found[0];
+        Collider2D collider2D = target.GetComponent<Collider2D>();
+        if (collider2D != null)
+        {
+            Camera gui = UnityEngine.Object.FindObjectOfType<GUICameraHandler>().GetComponent<Camera>();
+            return gui.WorldToScreenPoint(collider2D.bounds.center);
+        }
+        Collider collider = target.GetComponent<Collider>();
+        Vector3 world = collider != null ? collider.bounds.center : target.transform.position;
+        return Camera.main.WorldToScreenPoint(world);
+    }
+
+    private static string Path(GameObject o)
+    {
+        return o.transform.parent == null ? o.name : Path(o.transform.parent.gameObject) + "/" + o.name;
+    }
+
+    private static bool InNameTag(Transform t)
+    {
+        return t != null && (t.GetComponent<GamePlayerNameTag>() != null || InNameTag(t.parent));
+    }
+
+    public static void Show()
+    {
+        Console.WriteLine("scene: " + Engine.SceneName);
+        foreach (GameObject o in Engine.SceneObjects().Where(o => o.activeInHierarchy))
+        {
+            TextMesh mesh = o.GetComponent<TextMesh>();
+            TMP_Text pro = o.GetComponent<TMP_Text>();
+            string text = mesh != null ? mesh.text : pro != null ? pro.text : null;
+            if (!string.IsNullOrEmpty(text) && !InNameTag(o.transform))
+            {
+                Console.WriteLine("text: " + text.Replace("\n", "\\n") + "  [" + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + "]");
+            }
+            Button button = o.GetComponent<Button>();
+            if (button != null && button.enabled)
+            {
+                Console.WriteLine("button: " + o.name + (button.IsActive() ? "" : " (inactive)"));
+            }
+            Player player = o.GetComponent<Player>();
+            if (player != null)
+            {
+                GamePlayerNameTag tag = o.GetComponentInChildren<GamePlayerNameTag>();
+                TextMesh label = tag != null ? tag.GetComponentInChildren<TextMesh>() : null;
+                Vector3 p = o.transform.position;
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "avatar: {0} at ({1:0.0}, {2:0.0}, {3:0.0}) {4}", label != null ? label.text : o.name, p.x, p.y, p.z, player is PlayerHunter ? "hunter" : "prop"));
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+/// <summary>Runs the host as a player would: a fresh process fed commands on standard input.</summary>
+public static class HostRun
+{
+    public static string Run(string commands, string prefs = null, params string[] args)
+    {
+        string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");
+        ProcessStartInfo start = new ProcessStartInfo("dotnet")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            UseShellExecute = false,
+        };
+        start.ArgumentList.Add(host);
+        start.ArgumentList.Add("--prefs");
+        start.ArgumentList.Add(prefs ?? Path.GetTempFileName());
+        foreach (string arg in args)
+        {
+            start.ArgumentList.Add(arg);
+        }
+        using Process process = Process.Start(start);
+        process.StandardInput.Write(commands.Replace("; ", "\n") + "\nquit\n");
+        process.StandardInput.Close();
+        string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+        process.WaitForExit();
+        return output;
+    }
+}
