@@ -7,6 +7,7 @@ public static partial class Scenes
     public static void Register()
     {
         Engine.RegisterScene("Menu", Menu);
+        RegisterLevels();
     }
 
     /// <summary>What every scene with buttons holds: the GUI camera, touch input and sound.</summary>
@@ -20,7 +21,7 @@ public static partial class Scenes
             camera.orthographicSize = 5.4f;
             handler.transform.position = new Vector3(0, 0, -10);
         });
-        Builder.Make<TouchHandler>("TouchHandler");
+        Builder.Make<TouchHandler>("TouchHandler", null, touch => touch.m_IgnoreLayers = 1 << LayerMask.NameToLayer("Ignore Raycast"));
         Builder.Make<SoundHandler>("SoundHandler", null, sound =>
         {
             sound.m_PropFootstep = new[] { new AudioClip { name = "PropFootstep" } };
