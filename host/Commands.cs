@@ -139,6 +139,11 @@ public static class Commands
     public static void Show()
     {
         Console.WriteLine("scene: " + Engine.SceneName);
+        if (PhotonNetwork.inRoom)
+        {
+            Room room = PhotonNetwork.room;
+            Console.WriteLine("room: " + room.name + " " + room.PlayerCount + "/" + room.MaxPlayers + (room.IsOpen ? " open" : " closed") + string.Concat(room.CustomProperties.Keys.Where(k => !(room.CustomProperties[k] is string text && text.StartsWith("{"))).Select(k => " " + k + "=" + room.CustomProperties[k])));
+        }
         foreach (GameObject o in Engine.SceneObjects().Where(o => o.activeInHierarchy))
         {
             TextMesh mesh = o.GetComponent<TextMesh>();
@@ -147,6 +152,11 @@ public static class Commands
             if (!string.IsNullOrEmpty(text) && !InNameTag(o.transform))
             {
                 Console.WriteLine("text: " + text.Replace("\n", "\\n") + "  [" + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + "]");
+            }
+            SpriteRenderer flag = o.GetComponent<SpriteRenderer>();
+            if (flag != null && flag.enabled && flag.sprite != null && flag.sprite.name.StartsWith("country_flag_"))
+            {
+                Console.WriteLine("flag: " + flag.sprite.name + "  [" + o.transform.parent.name + "]");
             }
             Button button = o.GetComponent<Button>();
             if (button != null && button.enabled)

@@ -29,4 +29,16 @@ public static class HostRun
         process.WaitForExit();
         return output;
     }
+
+    /// <summary>What each `show` printed, in order, from the first (index 1) on; index 0 is what came before.</summary>
+    public static string[] Shows(string output)
+    {
+        string[] parts = output.Split("> show\n");
+        for (int i = 1; i < parts.Length; i++)
+        {
+            int next = parts[i].IndexOf("\n> ");
+            parts[i] = next < 0 ? parts[i] : parts[i].Substring(0, next + 1);
+        }
+        return parts;
+    }
 }

@@ -67,7 +67,7 @@ public class MenuTests
     {
         string output = HostRun.Run("wait 2; network off; wait 1; show; wait 6; show; network on; wait 6; show");
 
-        string[] shows = output.Split("> show");
+        string[] shows = HostRun.Shows(output);
         Assert.Contains("text: DISCONNECTED (4)", shows[1]);
         Assert.Contains("text: DISCONNECTED", shows[2]);
         Assert.Contains("text: CONNECTED (EU)", shows[3]);
@@ -78,7 +78,7 @@ public class MenuTests
     {
         string output = HostRun.Run("network off; tap StartButton; show; tap GreenButton; show");
 
-        string[] shows = output.Split("> show");
+        string[] shows = HostRun.Shows(output);
         Assert.Contains("text: Check Internet Connection before entering a game", shows[1]);
         Assert.DoesNotContain("Check Internet", shows[2]);
     }
@@ -88,7 +88,7 @@ public class MenuTests
     {
         string output = HostRun.Run("back; show; tap GreyButton; show; back; tap GreenButton; show");
 
-        string[] shows = output.Split("> show");
+        string[] shows = HostRun.Shows(output);
         Assert.Contains("text: Exit Game?", shows[1]);
         Assert.DoesNotContain("Exit Game?", shows[2]);
         Assert.Contains("[quit]", output);
