@@ -30,15 +30,12 @@ public static class Commands
                 {
                     throw new ArgumentException("no keyboard is open");
                 }
-                if (words[0] == "type")
+                if (words[0] == "type" || rest.Length > 0)
                 {
                     keyboard.text = rest;
                     Engine.Frame();
                 }
-                else
-                {
-                    keyboard.wasCanceled = true;
-                }
+                keyboard.wasCanceled = words[0] == "cancel";
                 keyboard.active = false;
                 Engine.Frame();
                 break;
@@ -116,10 +113,11 @@ public static class Commands
         }
         GameObject target = found[0];
         Collider2D collider2D = target.GetComponent<Collider2D>();
-        if (collider2D != null)
+        if (collider2D != null || target.GetComponent<Joystick>() != null)
         {
+            // A floating joystick has no collider: its resting place on the GUI.
             Camera gui = UnityEngine.Object.FindObjectOfType<GUICameraHandler>().GetComponent<Camera>();
-            return gui.WorldToScreenPoint(collider2D.bounds.center);
+            return gui.WorldToScreenPoint(collider2D != null ? collider2D.bounds.center : target.transform.position);
         }
         Collider collider = target.GetComponent<Collider>();
         Vector3 world = collider != null ? collider.bounds.center : target.transform.position;
@@ -151,7 +149,8 @@ public static class Commands
             string text = mesh != null ? mesh.text : pro != null ? pro.text : null;
             if (!string.IsNullOrEmpty(text) && !InNameTag(o.transform))
             {
-                Console.WriteLine("text: " + text.Replace("\n", "\\n") + "  [" + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + "]");
+                float alpha = mesh != null ? mesh.color.a : pro.color.a;
+                Console.WriteLine("text: " + text.Replace("\n", "\\n") + "  [" + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + "]" + (alpha < 1 ? string.Format(CultureInfo.InvariantCulture, " (faded {0:0.00})", Mathf.Max(alpha, 0)) : ""));
             }
             SpriteRenderer flag = o.GetComponent<SpriteRenderer>();
             if (flag != null && flag.enabled && flag.sprite != null && flag.sprite.name.StartsWith("country_flag_"))
@@ -159,7 +158,7 @@ public static class Commands
                 Console.WriteLine("flag: " + flag.sprite.name + "  [" + o.transform.parent.name + "]");
             }
             Button button = o.GetComponent<Button>();
-            if (button != null && button.enabled)
+            if (button != null && button.enabled && o.transform.lossyScale.x != 0)
             {
                 Console.WriteLine("button: " + o.name + (button.IsActive() ? "" : " (inactive)"));
             }
@@ -171,6 +170,13 @@ public static class Commands
                 Vector3 p = o.transform.position;
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "avatar: {0} at ({1:0.0}, {2:0.0}, {3:0.0}) {4}", label != null ? label.text : o.name, p.x, p.y, p.z, player is PlayerHunter ? "hunter" : "prop"));
             }
+        }
+        PlayerCamera follow = Camera.main != null ? Camera.main.GetComponent<PlayerCamera>() : null;
+        Transform target = follow != null ? follow.GetTarget() : null;
+        if (target != null)
+        {
+            TextMesh label = target.GetComponentInChildren<TextMesh>();
+            Console.WriteLine("camera: follows " + (label != null ? label.text : target.name));
         }
     }
 }

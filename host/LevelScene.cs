@@ -8,6 +8,7 @@ using UnityEngine;
 public static partial class Scenes
 {
     private static int m_ViewID;
+    private static TextWrapper m_FlashText;
     private static readonly System.Collections.Generic.Dictionary<string, ParticleEffect> Effects = new System.Collections.Generic.Dictionary<string, ParticleEffect>();
 
     private static void RegisterLevels()
@@ -28,6 +29,23 @@ public static partial class Scenes
         {
             Engine.AddResource("PropPreview/Shared/" + prop, Builder.Blank(prop));
         }
+        m_FlashText = Prefab<TextWrapper>("FlashText", wrapper =>
+        {
+            wrapper.m_TextAlt = Builder.Make<TextMesh>("Text", wrapper.gameObject, text =>
+            {
+                text.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+                text.gameObject.AddComponent<SmartTextMesh>();
+                text.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(7, 0.15f);
+            });
+            RoundedBox box = (RoundedBox)Builder.Add(wrapper.gameObject, typeof(RoundedBox));
+            foreach (SpriteRenderer corner in new[] { box.m_CornerNE, box.m_CornerSE, box.m_CornerSW, box.m_CornerNW })
+            {
+                corner.transform.localScale = new Vector3(0.25f, 0.25f, 1);
+            }
+            wrapper.m_RoundedBox = box;
+            wrapper.m_BG = box.m_BG;
+            Builder.Leave(wrapper, "m_Text");
+        });
         Explosion explosion = Prefab<Explosion>("Explosion", explosionRoot =>
         {
             explosionRoot.gameObject.AddComponent<PhotonView>();
@@ -62,6 +80,18 @@ public static partial class Scenes
             hunter.m_BulletTrail = trail;
             hunter.m_GroundMask = 1;
             model.gameObject.AddComponent<TrooperAnimationEventReciever>().m_Owner = hunter;
+            // The rig: the gun socket at chest height points ahead once Start turns it by (-90, 90, -90).
+            hunter.m_Spine = Builder.Node("Spine", hunter.gameObject).transform;
+            hunter.m_Spine.localPosition = new Vector3(0, 0.2f, 0);
+            hunter.m_BulletSpawnSocket = Builder.Node("BulletSpawnSocket", hunter.gameObject).transform;
+            hunter.m_BulletSpawnSocket.localPosition = new Vector3(0, 0.4f, 0.6f);
+            hunter.m_BulletSpawnSocket.localRotation = Quaternion.Inverse(Quaternion.Euler(-90, 90, -90));
+            hunter.m_GrenadeSpawnSocket = Builder.Node("GrenadeSpawnSocket", hunter.gameObject).transform;
+            hunter.m_GrenadeSpawnSocket.localPosition = new Vector3(0.4f, 0.6f, 0);
+            hunter.m_GrenadePreview = Builder.Node("GrenadePreview", hunter.gameObject, false).transform;
+            // The clips' events: a shot each loop of Fire, the throw in Grenade, steps in the run.
+            model.Events["Fire"] = new System.Collections.Generic.List<(float, string)> { (0.1f, "AnimationEventShoot") };
+            model.Events["Grenade"] = new System.Collections.Generic.List<(float, string)> { (0.4f, "AnimationEventGrenade") };
         });
         Prefab<PlayerSurvivor>("PlayerSurvivor", survivor =>
         {
@@ -91,14 +121,19 @@ public static partial class Scenes
         CapsuleCollider capsule = root.AddComponent<CapsuleCollider>();
         capsule.height = 2f;
         capsule.radius = 0.5f;
-        capsule.center = new Vector3(0, 1, 0);
         root.AddComponent<AudioSource>();
         root.AddComponent<AudioListener>();
         player.m_GroundLayer = 1;
         PlayerAnimator animator = root.AddComponent<PlayerAnimator>();
         animator.m_Animator = Builder.Make<Animator>("Model", root);
+        // The controller: clips of half a second, the run blend tree stepping twice a loop.
+        animator.m_Animator.DefaultState = "Blend Tree";
+        animator.m_Animator.ClipLength = 0.5f;
+        animator.m_Animator.Events["Blend Tree"] = new System.Collections.Generic.List<(float, string)> { (0.1f, "AnimationEventFootstep"), (0.35f, "AnimationEventFootstep") };
+        animator.m_Animator.BoolStates["Fire"] = "Fire";
+        animator.m_Animator.BoolStates["Dead"] = "Dead";
         root.AddComponent<PlayerNetwork>();
-        player.m_NameTag = Builder.Make<GamePlayerNameTag>("NameTag", root, tag => tag.transform.localPosition = new Vector3(0, 2.5f, 0));
+        player.m_NameTag = Builder.Make<GamePlayerNameTag>("NameTag", root, tag => tag.transform.localPosition = new Vector3(0, 1.5f, 0));
         return animator.m_Animator;
     }
 
@@ -116,7 +151,7 @@ public static partial class Scenes
         Builder.Make<LevelSettings>("LevelSettings", null, settings =>
         {
             settings.Level = level;
-            settings.LevelScale = Vector3.one;
+            settings.LevelScale = Vector3.one * 2f;
         });
         Builder.Make<ConnectorGame>("ConnectorGame");
         Builder.Make<GameHandler>("GameHandler", null, game => View(game));
@@ -135,15 +170,23 @@ public static partial class Scenes
                 typeof(ParticleHandler).GetField("m_" + effect).SetValue(particles, Effects[effect]);
             }
         });
-        foreach (Type type in new[] { typeof(GUIHandler), typeof(GUILobbyHandler), typeof(ChatHandler), typeof(TutorialHandler), typeof(LoadingBarHandler), typeof(SpectatorHandler), typeof(HunterWaitingTimeHandler), typeof(EndScreenHandler), typeof(PropHandler), typeof(PlayerStatsHandler), typeof(ChatFlashHandler) })
+        foreach (Type type in new[] { typeof(GUIHandler), typeof(GUILobbyHandler), typeof(ChatHandler), typeof(TutorialHandler), typeof(LoadingBarHandler), typeof(SpectatorHandler), typeof(HunterWaitingTimeHandler), typeof(EndScreenHandler), typeof(PropHandler), typeof(PlayerStatsHandler) })
         {
             Builder.Add(Builder.Node(type.Name), type);
+        }
+        TutorialHandler tutorial = UnityEngine.Object.FindObjectOfType<TutorialHandler>();
+        foreach (Transform holder in new[] { tutorial.m_PropTopTutorialHolder, tutorial.m_PropBottomTutorialHolder })
+        {
+            Builder.Make<TMPro.TextMeshPro>("Text", holder.gameObject, text => text.text = "Prop tutorial");
         }
         Builder.Make<PlayerListHandler>("PlayerListHandler", null, list =>
         {
             list.m_Holder = Builder.Node("Holder", list.gameObject, false);
             list.m_RedArea = Builder.Make<SpriteRenderer>("RedArea", list.m_Holder, area => area.gameObject.AddComponent<BoxCollider2D>());
             list.m_BlueArea = Builder.Make<SpriteRenderer>("BlueArea", list.m_Holder, area => area.gameObject.AddComponent<BoxCollider2D>());
+            list.m_LobbyHolder = Builder.Node("LobbyHolder", list.gameObject, false);
+            list.m_addCPUPlayers = Builder.Make<Button>("addCPUPlayers", list.m_LobbyHolder);
+            list.m_removeCPUPlayers = Builder.Make<Button>("removeCPUPlayers", list.m_LobbyHolder);
             list.m_PropPlayers = new GameStatsPlayerObjectProp[5];
             list.m_HunterPlayers = new GameStatsPlayerObjectHunter[5];
             for (int i = 0; i < 5; i++)
@@ -155,8 +198,11 @@ public static partial class Scenes
         Builder.Make<GUIGameHandler>("GUIGameHandler", null, gui =>
         {
             gui.m_Holder = Builder.Node("Holder", gui.gameObject, false);
-            gui.m_SettingsButton = Builder.Make<Button>("SettingsButton", gui.m_Holder, b => b.gameObject.AddComponent<GUIPositioner2>());
-            gui.m_FoldButton = Builder.Make<Button>("FoldButton", gui.m_Holder, b => b.gameObject.AddComponent<GUIPositioner2>());
+            GameObject screen = Builder.Make<SpriteRenderer>("Screen", gui.gameObject, s => s.gameObject.AddComponent<FillScreen>()).gameObject;
+            gui.m_SettingsButton = Column("SettingsButton", gui.m_Holder, screen, 0);
+            gui.m_StatsButton = Column("StatsButton", gui.m_Holder, screen, 1);
+            gui.m_ChatButton = Column("ChatButton", gui.m_Holder, screen, 2);
+            gui.m_FoldButton = Column("FoldButton", gui.m_Holder, screen, 3);
             foreach (string panel in new[] { "Health", "Time", "Mines" })
             {
                 GameObject holder = Builder.Node(panel + "Panel", gui.m_Holder);
@@ -166,12 +212,40 @@ public static partial class Scenes
         });
         Builder.Make<ChatUIHandler>("ChatUIHandler", null, chat =>
         {
-            chat.m_ScrollBar = Builder.Make<SpriteRenderer>("ScrollBar", chat.gameObject).transform;
-            chat.m_InputPC = Builder.Make<TextInputFieldPC>("InputPC", chat.gameObject, pc => pc.gameObject.AddComponent<UnityEngine.UI.InputField>());
+            // The window starts closed; its message area, input and scroll bar live inside it.
+            chat.m_WindowContent = Builder.Node("WindowContent", chat.gameObject, false);
+            chat.m_FlashContent = Builder.Node("FlashContent", chat.gameObject);
+            chat.m_MessageContentButton = Builder.Make<Button>("MessageContentButton", chat.m_WindowContent, area =>
+            {
+                area.transform.position = new Vector3(-4.5f, -1.5f, 0);
+                area.transform.localScale = new Vector3(10, 4, 1);
+            });
+            chat.m_Input = Builder.Make<TextInputField>("Input", chat.m_WindowContent, input =>
+            {
+                input.m_MaxCharLength = 60;
+                input.transform.position = new Vector3(-4.5f, -3.4f, 0);
+                input.GetComponent<BoxCollider2D>().size = new Vector2(6.4f, 0.6f);
+            });
+            chat.m_MessagesContent = Builder.Node("MessagesContent", chat.m_WindowContent).transform;
+            chat.m_ScrollBar = Builder.Make<SpriteRenderer>("ScrollBar", chat.m_WindowContent, bar => bar.transform.position = new Vector3(-1, -1.5f, 0)).transform;
+            chat.m_InputPC = Builder.Make<TextInputFieldPC>("InputPC", chat.m_WindowContent, pc => pc.gameObject.AddComponent<UnityEngine.UI.InputField>());
+            // The flash measures its slots against the screen wrapper while its messages' holder sits 100 above it.
+            Builder.Make<ChatFlashHandler>("ChatFlashHandler", chat.m_FlashContent, flash =>
+            {
+                flash.transform.localPosition = new Vector3(0, 100, 0);
+                flash.m_MessagesHolder = Builder.Node("MessagesHolder", flash.gameObject).transform;
+                flash.m_ScreenWrapper = Builder.Make<SpriteRenderer>("ScreenWrapper", flash.gameObject, wrapper =>
+                {
+                    wrapper.transform.position = new Vector3(-5, 0.7f, 0);
+                    wrapper.transform.localScale = new Vector3(12, 12, 1);
+                });
+                flash.m_TextPrefab = m_FlashText;
+                Builder.Leave(flash, "test");
+            });
             chat.m_ChatTextPrefab = Builder.Make<TextMesh>("ChatTextPrefab", chat.gameObject, text =>
             {
                 text.gameObject.AddComponent<SmartTextMesh>();
-                text.gameObject.AddComponent<GUIPositioner2>();
+                text.gameObject.AddComponent<GUIPositioner2>().m_Anchor = new Vector2(0, 1);
             });
             chat.m_ChatTextPrefab.gameObject.SetActive(false);
         });
@@ -205,6 +279,19 @@ public static partial class Scenes
             camera.transform.position = new Vector3(0, 10, -10);
         });
         World();
+    }
+
+    /// <summary>A HUD button in the column at the screen's right edge, row 0 at the bottom (the fold button folds onto it).</summary>
+    private static Button Column(string name, GameObject parent, GameObject screen, int row)
+    {
+        return Builder.Make<Button>(name, parent, button =>
+        {
+            GUIPositioner2 place = button.gameObject.AddComponent<GUIPositioner2>();
+            place.m_Parent = screen;
+            place.m_PositionPercent = new Vector2(1, 0.3f);
+            place.m_Anchor = new Vector2(1, 0);
+            place.m_Margin = new Vector2(0, row * 0.08f);
+        });
     }
 
     /// <summary>A name text cut to its collider's width; the collider is on a layer that touches ignore.</summary>
@@ -241,10 +328,12 @@ public static partial class Scenes
         {
             GameObject prop = Builder.Node(props[i]);
             prop.layer = LayerMask.NameToLayer("Prop");
-            prop.transform.position = new Vector3(-10 + i * 4, 0.5f, 6);
-            prop.AddComponent<MeshFilter>().mesh = new Mesh();
+            // Pivot at the base, scaled by the level's scale (a disguise takes half of it times LevelScale).
+            prop.transform.position = new Vector3(-10 + i * 4, 0, 6);
+            prop.transform.localScale = Vector3.one * 2f;
+            prop.AddComponent<MeshFilter>().mesh = new Mesh { name = props[i], bounds = new Bounds(new Vector3(0, 0.5f, 0), Vector3.one) };
             prop.AddComponent<MeshRenderer>();
-            prop.AddComponent<BoxCollider>();
+            prop.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
             View(prop.AddComponent<Prop>());
         }
         for (int i = 0; i < 10; i++)

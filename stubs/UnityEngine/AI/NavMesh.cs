@@ -8,17 +8,40 @@ namespace UnityEngine.AI
         public Vector3 position { get; internal set; }
     }
 
-    // No baked mesh here: the walkable ground is the solid colliders on the Default layer.
+    // No baked mesh here: the walkable ground is the static (no rigidbody) solid colliders on the
+    // Default layer.
     public static class NavMesh
     {
-        // The ground point straight above or below the source that is nearest to it, within
-        // maxDistance; on failure position is infinite, as the engine reports it.
+        // The point of the ground's top surfaces nearest to the source, within maxDistance; on
+        // failure position is infinite, as the engine reports it.
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            RaycastHit[] hits = Physics.Cast(sourcePosition + Vector3.up * maxDistance, Vector3.down, 2f * maxDistance, 1 << 0, false, null)
-                .OrderBy(h => System.Math.Abs(h.point.y - sourcePosition.y)).ToArray();
-            hit = new NavMeshHit { position = hits.Length > 0 ? hits[0].point : Vector3.one * float.PositiveInfinity };
-            return hits.Length > 0;
+            hit = new NavMeshHit { position = Vector3.one * float.PositiveInfinity };
+            float nearest = maxDistance;
+            foreach (Collider ground in Physics.Live(1 << 0, false).Where(Baked))
+            {
+                Bounds b = ground.bounds;
+                Vector3 top = new Vector3(Mathf.Clamp(sourcePosition.x, b.min.x, b.max.x), b.max.y + 1f, Mathf.Clamp(sourcePosition.z, b.min.z, b.max.z));
+                top.y -= ground.RayEnter(top, Vector3.down, out float depth) ? depth : 1f;
+                if (Vector3.Distance(top, sourcePosition) <= nearest)
+                {
+                    nearest = Vector3.Distance(top, sourcePosition);
+                    hit = new NavMeshHit { position = top };
+                }
+            }
+            return float.IsFinite(hit.position.x);
+        }
+
+        private static bool Baked(Collider c)
+        {
+            for (Transform t = c.transform; t != null; t = t.parent)
+            {
+                if (t.GetComponent<Rigidbody>() != null)
+                {
+                    return false;
+                }
+            }
+            return true;
         }
     }
 

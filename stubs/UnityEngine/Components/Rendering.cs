@@ -185,7 +185,7 @@ namespace UnityEngine
     }
 
     // Text drawn by the MeshRenderer beside it, anchored upper left (the engine's default): each
-    // character 0.1 wide and each line 0.15 high, times characterSize.
+    // character 0.1 wide and each line 0.15 high, times characterSize. Rich-text tags are not drawn.
     [RequireComponent(typeof(MeshRenderer))]
     public class TextMesh : Component, ILocalBounds
     {
@@ -197,7 +197,7 @@ namespace UnityEngine
         {
             get
             {
-                string[] lines = (text ?? "").Split('\n');
+                string[] lines = System.Text.RegularExpressions.Regex.Replace(text ?? "", "<[^<>]*>", "").Split('\n');
                 float w = lines.Max(l => l.Length) * 0.1f * characterSize, h = lines.Length * 0.15f * characterSize;
                 return new Bounds(new Vector3(w * 0.5f, -h * 0.5f, 0f), new Vector3(w, h, 0f));
             }

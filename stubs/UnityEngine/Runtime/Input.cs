@@ -48,6 +48,11 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             s_Touches = Engine.Touches.ToArray();
+            // The mouse is simulated by the first touch, as the engine does on a device.
+            if (s_Touches.Length > 0)
+            {
+                Engine.MousePosition = s_Touches[0].position;
+            }
             List<Touch> next = Engine.Touches;
             for (int i = next.Count - 1; i >= 0; i--)
             {
