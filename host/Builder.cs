@@ -77,7 +77,7 @@ public static class Builder
         }
         if (typeof(Button).IsAssignableFrom(type) || type == typeof(UICheckBox) || type == typeof(TextInputField))
         {
-            Control(go);
+            Control(go, typeof(Button).IsAssignableFrom(type) ? type : null);
         }
         else if (type == typeof(SpriteRenderer))
         {
@@ -98,8 +98,8 @@ public static class Builder
         return component;
     }
 
-    /// <summary>A touchable control: a sprite and a 2D collider in its own cell.</summary>
-    public static void Control(GameObject go)
+    /// <summary>A touchable control: a sprite and a 2D collider in its own cell, and its Button (of the type given, else a plain one).</summary>
+    public static void Control(GameObject go, Type button = null)
     {
         if (go.GetComponent<BoxCollider2D>() != null)
         {
@@ -114,7 +114,7 @@ public static class Builder
         go.transform.position = new Vector3(cell.x, cell.y, go.transform.position.z);
         if (go.GetComponent<Button>() == null)
         {
-            go.AddComponent<Button>();
+            go.AddComponent(button ?? typeof(Button));
         }
     }
 

@@ -134,6 +134,14 @@ public static class Commands
         return t != null && (t.GetComponent<GamePlayerNameTag>() != null || InNameTag(t.parent));
     }
 
+    /// <summary>The action button's look: the prop icon it shows and the used share of the disguise time (its gradient).</summary>
+    private static string Action(ActionButton button)
+    {
+        string icon = button.m_SubSprite != null && button.m_SubSprite.sprite != null ? " showing " + button.m_SubSprite.sprite.name : "";
+        bool gradient = button.m_GradientSprite != null && button.m_GradientSprite.gameObject.activeInHierarchy;
+        return icon + (gradient ? string.Format(CultureInfo.InvariantCulture, " gradient {0:0.00}", button.m_GradientSprite.material.GetFloat("_Scale")) : "");
+    }
+
     public static void Show()
     {
         Console.WriteLine("scene: " + Engine.SceneName);
@@ -160,7 +168,7 @@ public static class Commands
             Button button = o.GetComponent<Button>();
             if (button != null && button.enabled && o.transform.lossyScale.x != 0)
             {
-                Console.WriteLine("button: " + o.name + (button.IsActive() ? "" : " (inactive)"));
+                Console.WriteLine("button: " + o.name + (button.IsActive() ? "" : " (inactive)") + (button is ActionButton action ? Action(action) : ""));
             }
             Player player = o.GetComponent<Player>();
             if (player != null)
@@ -169,6 +177,13 @@ public static class Commands
                 TextMesh label = tag != null ? tag.GetComponentInChildren<TextMesh>() : null;
                 Vector3 p = o.transform.position;
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "avatar: {0} at ({1:0.0}, {2:0.0}, {3:0.0}) {4}", label != null ? label.text : o.name, p.x, p.y, p.z, player is PlayerHunter ? "hunter" : "prop"));
+                MeshFilter copy = o.GetComponentInChildren<MeshFilter>();
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  health {0:0}, facing {1:0}{2}", player.CurrentHealth, Math.Round(o.transform.eulerAngles.y) % 360, copy != null ? ", disguised as " + copy.mesh.name : ""));
+            }
+            if (o.GetComponent<Prop>() != null || o.GetComponent<Landmine>() != null)
+            {
+                Vector3 p = o.transform.position;
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}: {1} at ({2:0.0}, {3:0.0}, {4:0.0})", o.GetComponent<Prop>() != null ? "prop" : "landmine", o.name, p.x, p.y, p.z));
             }
         }
         PlayerCamera follow = Camera.main != null ? Camera.main.GetComponent<PlayerCamera>() : null;

@@ -121,6 +121,8 @@ public static partial class Scenes
         CapsuleCollider capsule = root.AddComponent<CapsuleCollider>();
         capsule.height = 2f;
         capsule.radius = 0.5f;
+        // The avatars (and their disguises) glide: they are moved by setting their velocity.
+        capsule.material = player.m_PlayerMaterial = new PhysicMaterial { dynamicFriction = 0f };
         root.AddComponent<AudioSource>();
         root.AddComponent<AudioListener>();
         player.m_GroundLayer = 1;
@@ -179,6 +181,9 @@ public static partial class Scenes
         {
             Builder.Make<TMPro.TextMeshPro>("Text", holder.gameObject, text => text.text = "Prop tutorial");
         }
+        // The loading bar is drawn by a sprite whose material cuts it off at the progress.
+        Transform loadingBar = UnityEngine.Object.FindObjectOfType<LoadingBarHandler>().m_Bar;
+        loadingBar.gameObject.AddComponent<SpriteRenderer>().sprite = Builder.Blank(loadingBar.name);
         Builder.Make<PlayerListHandler>("PlayerListHandler", null, list =>
         {
             list.m_Holder = Builder.Node("Holder", list.gameObject, false);

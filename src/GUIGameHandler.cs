@@ -183,7 +183,7 @@ public class GUIGameHandler : MonoBehaviour
 		m_TimeTextMesh.transform.parent.gameObject.SetActive(true);
 
 		// All three panels are switched on first and then trimmed per team: props lose the mines
-		// panel, hunters lose health and mines.
+		// panel, hunters lose health.
 		if (team == Team.prop)
 		{
 			m_MinesAmountTextMesh.transform.parent.gameObject.SetActive(false);
@@ -191,7 +191,6 @@ public class GUIGameHandler : MonoBehaviour
 		else if (team == Team.hunter)
 		{
 			m_HealthAmountTextMesh.transform.parent.gameObject.SetActive(false);
-			m_MinesAmountTextMesh.transform.parent.gameObject.SetActive(false);
 		}
 	}
 	

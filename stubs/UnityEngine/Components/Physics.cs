@@ -7,6 +7,8 @@ namespace UnityEngine
 {
     public class PhysicMaterial : Object
     {
+        // The engine's default material has 0.6.
+        public float dynamicFriction = 0.6f;
     }
 
     public abstract class Collider : Component
@@ -472,7 +474,11 @@ namespace UnityEngine
                 if (Physics.Ground(from, depth, Physics.AllLayers, transform, out RaycastHit ground) && ground.point.y > newBottom)
                 {
                     transform.position += new Vector3(0f, ground.point.y - newBottom, 0f);
-                    velocity = new Vector3(velocity.x, M.Max(velocity.y, 0f), velocity.z);
+                    // Friction takes off sliding speed in proportion to the push the ground gives back.
+                    float push = M.Max(-velocity.y, 0f) * (solid[0].material != null ? solid[0].material.dynamicFriction : 0.6f);
+                    Vector3 slide = new Vector3(velocity.x, 0f, velocity.z);
+                    slide = slide.magnitude > push ? slide - slide.normalized * push : Vector3.zero;
+                    velocity = new Vector3(slide.x, M.Max(velocity.y, 0f), slide.z);
                 }
             }
 

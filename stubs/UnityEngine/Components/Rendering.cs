@@ -126,6 +126,8 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => m_Floats[name] = value;
 
+        public float GetFloat(string name) => m_Floats.TryGetValue(name, out float value) ? value : 0f;
+
         public void SetColor(string name, Color value) => m_Colors[name] = value;
 
         public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
