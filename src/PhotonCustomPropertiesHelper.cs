@@ -330,9 +330,9 @@ public static class PhotonCustomPropertiesHelper
         {
             var cpua = new CPUPlayerData();
             cpua.GUID = System.Guid.NewGuid().ToString();
-            // IDs come from the list length plus one, so after removals a new CPU can reuse an
-            // existing ID.
-            cpua.ID = cpuPlayers.CPUPlayerList.Count + 1;
+            // IDs are negative, apart from the players' IDs, and come from the list length plus
+            // one, so after removals a new CPU can reuse an existing ID.
+            cpua.ID = -(cpuPlayers.CPUPlayerList.Count + 1);
             cpua.Name = RandomUserData.GetRandomUsername();
             cpua.Team = cpuPlayerTeams[startingIndex].ToString();
             cpua.Flag = RandomUserData.GetRandomFlag();

@@ -12,9 +12,92 @@ public class EndRoundTests
     private const string ToEndScreen = ToRound + "wait 203; ";
     private const string ToRestart = ToRound + "wait 213; ";
 
+    private const string AsProp = "DEBUG_START_AS_PROP=true";
+    // As a prop: to the Barrel at (2, 0, 6) beside the Crate a CPU prop hides as, or to the far
+    // Barrel at (-10, 0, 6), and into its shape; self-destructing is allowed 10 s into the hunt.
+    private const string HideByTheCrate = ToRound + "wait 4; drag LeftJoystick 118 -24 0.45; wait 1; tap ActionButton; wait 22.5; ";
+    private const string HideFarAway = ToRound + "wait 4; drag LeftJoystick 24 118 0.2; wait 1; tap ActionButton; wait 23; ";
+    private const string SelfDestruct = "hold 640,200 3.5; ";
+
     private static string[] Avatars(string show)
     {
         return show.Split('\n').Where(line => line.StartsWith("avatar: ")).ToArray();
+    }
+
+    [Fact]
+    public void CpuPropsWanderThenHideInThePropsNearTheHunters()
+    {
+        string output = HostRun.Run(ToRound + "wait 3.5; show; wait 2; show; wait 10; show");
+
+        string[] shows = HostRun.Shows(output);
+        Assert.Contains("avatar: quickcat21 at (-5.6, 1.0, 0.2) prop", shows[1]);
+        Assert.Contains("avatar: greydolphin74 at (-4.2, 1.0, 2.4) prop", shows[1]);
+        Assert.Contains("avatar: quickcat21 at (28.1, 1.0, 3.4) prop", shows[2]);
+        Assert.Contains("avatar: greydolphin74 at (-6.6, 1.0, 36.2) prop", shows[2]);
+        Assert.Contains("avatar: PlayerSurvivor(Clone) at (2.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Barrel\n", shows[3]);
+        Assert.Contains("avatar: PlayerSurvivor(Clone) at (-6.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Crate\n", shows[3]);
+        Assert.DoesNotContain("prop: Barrel at (2.0, 0.0, 6.0)", shows[3]);
+        Assert.DoesNotContain("prop: Crate at (-6.0, 0.0, 6.0)", shows[3]);
+    }
+
+    [Fact]
+    public void CpuHunterWaitsThenPatrolsChasesAPropItSeesAndShootsIt()
+    {
+        string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 28; show; wait 1.5; show; wait 1; tap StatsButton; show");
+
+        string[] shows = HostRun.Shows(output);
+        Assert.Contains("gameState=GameStarting ", shows[1]);
+        Assert.Contains("avatar: sneakycat10 at (-4.0, 1.0, -12.0) hunter", shows[1]);
+        Assert.Contains("gameState=Game ", shows[2]);
+        Assert.Contains("avatar: sneakycat10 at (-15.4, 1.0, -40.0) hunter", shows[2]);
+        Assert.Contains("avatar: sneakycat10 at (6.4, 1.0, 19.0) hunter\n  health 100, facing 64\n", shows[3]);
+        Assert.Contains("avatar: greydolphin74 at (32.6, 1.0, 31.9) prop\n  health 100,", shows[3]);
+        Assert.Contains("avatar: sneakycat10 at (30.0, 1.0, 30.6) hunter", shows[4]);
+        Assert.Contains("avatar: greydolphin74 at (32.6, 1.0, 31.9) prop\n  health 50,", shows[4]);
+        Assert.Contains("text: sneakycat10  [HunterPlayer2/NameRenderer]", shows[5]);
+        Assert.Matches(@"text: [1-9]\d?%  \[HunterPlayer2/AccuracyRenderer\]", shows[5]);
+    }
+
+    [Fact]
+    public void HuntersWinWhenTheLastPropDiesTheAvatarsGoAndTheEndScreenOpens()
+    {
+        string output = HostRun.Run(HideByTheCrate + SelfDestruct + "show; wait 2; show; tap PropPlayer1/WrapperButton; show", null, "--set", AsProp);
+
+        string[] shows = HostRun.Shows(output);
+        Assert.Contains("gameState=GameEnding ", shows[1]);
+        Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#00C0FF>greydolphin74</color>", shows[1]);
+        Assert.Equal(2, Regex.Matches(shows[1], @"\) hunter\n  health 100,").Count);
+        Assert.Equal(2, Regex.Matches(shows[1], @"\) prop\n  health 0,").Count);
+        Assert.Contains("gameState=GameEnd ", shows[2]);
+        Assert.Empty(Avatars(shows[2]));
+        Assert.Contains("text: Resuming in 9  [EndGameHolder/EndGameResumingText]", shows[2]);
+        Assert.Contains("text: <color=#93de29>Killed:</color> <color=#50f2fc>Player, greydolphin74</color>\\n<color=#f83b3b>Killed by:</color> <color=#50f2fc>Player</color>  [TextWrapper/Text]", shows[3]);
+        Assert.DoesNotContain("[exception]", output);
+    }
+
+    [Fact]
+    public void AfterThePlayerDiesEachTapMovesTheCameraToTheNextLiveHunter()
+    {
+        string output = HostRun.Run(HideFarAway + SelfDestruct + "show; tap 640,200; show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
+
+        string[] shows = HostRun.Shows(output);
+        Assert.Contains("gameState=Game ", shows[1]);
+        Assert.Contains("camera: follows PlayerSurvivor(Clone)", shows[1]);
+        Assert.Contains("camera: follows quickcat21", shows[2]);
+        Assert.Contains("camera: follows sneakycat10", shows[3]);
+        Assert.Contains("camera: follows quickcat21", shows[4]);
+    }
+
+    [Fact]
+    public void SpectatingSkipsDeadHunters()
+    {
+        // A CPU hunter stands on the player, who blows up with it.
+        string output = HostRun.Run(ToRound + "wait 29; " + SelfDestruct + "show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
+
+        string[] shows = HostRun.Shows(output);
+        Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#FD3F13>quickcat21</color>", shows[1]);
+        Assert.Contains("camera: follows sneakycat10", shows[2]);
+        Assert.Contains("camera: follows sneakycat10", shows[3]);
     }
 
     [Fact]
@@ -24,7 +107,7 @@ public class EndRoundTests
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=Game ", shows[1]);
-        Assert.Contains(Avatars(shows[1]), line => line.EndsWith(" prop"));
+        Assert.Matches(@"\) prop\n  health [1-9]\d*,", shows[1]);
         Assert.Contains("gameState=GameEnding ", shows[2]);
         Assert.Contains("gameState=GameEnd ", shows[3]);
         Assert.Empty(Avatars(shows[3]));
@@ -107,8 +190,8 @@ public class EndRoundTests
     {
         string prefs = Path.GetTempFileName();
 
-        string first = HostRun.Run(ToRound + "wait 4; show; wait 10; show", prefs, "--set", "DEBUG_START_AS_PROP=true");
-        string second = HostRun.Run(ToRound + "wait 4; show", prefs, "--set", "DEBUG_START_AS_PROP=true");
+        string first = HostRun.Run(ToRound + "wait 4; show; wait 10; show", prefs, "--set", AsProp);
+        string second = HostRun.Run(ToRound + "wait 4; show", prefs, "--set", AsProp);
 
         string[] shows = HostRun.Shows(first);
         Assert.Contains("text: Prop tutorial  [PropTopTutorialHolder/Text]", shows[1]);

@@ -69,7 +69,7 @@ public class RoundTests
     public void LandmineIsThrownArmsAndBlowsUpWhenTheHunterReachesItHurtingThoseInRange()
     {
         // Aimed at the ground ahead, then walked onto once armed: the hunter is at its centre, the
-        // Crate prop within the outer radius, the Barrel prop out of it.
+        // Crate prop within the outer radius, the Barrel prop's disguise at its edge.
         string output = HostRun.Run(ToHunt + "hold 720,480 1; wait 1; show; wait 4; drag LeftJoystick 60 104 0.9; show");
 
         string[] shows = HostRun.Shows(output);
@@ -78,8 +78,8 @@ public class RoundTests
         Assert.DoesNotContain("landmine: ", shows[2]);
         Assert.Contains("health 0, facing 0", Avatar(shows[2], "(-8.1, 0.9, -0.7)"));
         Assert.Contains("text: <color=#00C0FF>Player</color> has committed suicide" + Flash, shows[2]);
-        Assert.Contains("avatar: greydolphin74 at (-4.6, 1.0, 6.3) prop\n  health 55,", shows[2]);
-        Assert.Contains("health 100, facing 0, disguised as Barrel", Avatar(shows[2], "(2.0, 1.0, 6.0)"));
+        Assert.Contains("avatar: greydolphin74 at (-4.0, 1.0, 6.6) prop\n  health 55,", shows[2]);
+        Assert.Contains("avatar: quickcat21 at (3.1, 1.0, 5.9) prop\n  health 88,", shows[2]);
     }
 
     [Fact]
