@@ -100,10 +100,11 @@ public static partial class Scenes
         });
         Builder.Make<LevelSelectHandler>("LevelSelectHandler");
         Builder.Make<CustomGameHandler>("CustomGameHandler");
-        Builder.Make<CustomGameJoinHandler>("CustomGameJoinHandler");
+        GameObject rooms = Builder.Make<CustomGameJoinHandler>("CustomGameJoinHandler").m_Rooms;
         Builder.Make<CustomGameJoinUIHandler>("CustomGameJoinUIHandler", null, ui =>
         {
-            ui.m_FriendObjectsHolder = Builder.Node("FriendObjectsHolder", ui.gameObject).transform;
+            ui.m_FriendObjectsHolder = Builder.Node("FriendObjectsHolder", rooms).transform;
+            ui.m_FirstFriend = Builder.Make<CustomGameJoinFacebookFriend>("FirstFriend", rooms);
             ui.m_FriendObjectPrefab = Builder.Make<CustomGameJoinFacebookFriend>("FriendObjectPrefab", ui.gameObject, row => row.gameObject.AddComponent<GUIPositioner2>());
             ui.m_FriendObjectPrefab.gameObject.SetActive(false);
         });
