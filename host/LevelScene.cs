@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,7 +10,7 @@ public static partial class Scenes
 {
     private static int m_ViewID;
     private static TextWrapper m_FlashText;
-    private static readonly System.Collections.Generic.Dictionary<string, ParticleEffect> Effects = new System.Collections.Generic.Dictionary<string, ParticleEffect>();
+    private static readonly Dictionary<string, ParticleEffect> m_Effects = new Dictionary<string, ParticleEffect>();
 
     private static void RegisterLevels()
     {
@@ -66,7 +67,7 @@ public static partial class Scenes
         });
         foreach (string effect in new[] { "TransformFX", "PlayerHitFX", "PlayerDisconnectFX", "MuzzleFX", "ExplosionFX", "BulletHitFX" })
         {
-            Effects[effect] = Prefab<ParticleEffect>(effect, fx =>
+            m_Effects[effect] = Prefab<ParticleEffect>(effect, fx =>
             {
                 fx.gameObject.AddComponent<ParticleSystem>();
                 fx.m_Parts = new[] { Builder.Make<ParticleSystem>("Part", fx.gameObject).gameObject };
@@ -90,8 +91,8 @@ public static partial class Scenes
             hunter.m_GrenadeSpawnSocket.localPosition = new Vector3(0.4f, 0.6f, 0);
             hunter.m_GrenadePreview = Builder.Node("GrenadePreview", hunter.gameObject, false).transform;
             // The clips' events: a shot each loop of Fire, the throw in Grenade, steps in the run.
-            model.Events["Fire"] = new System.Collections.Generic.List<(float, string)> { (0.1f, "AnimationEventShoot") };
-            model.Events["Grenade"] = new System.Collections.Generic.List<(float, string)> { (0.4f, "AnimationEventGrenade") };
+            model.Events["Fire"] = new List<(float, string)> { (0.1f, "AnimationEventShoot") };
+            model.Events["Grenade"] = new List<(float, string)> { (0.4f, "AnimationEventGrenade") };
         });
         Prefab<PlayerSurvivor>("PlayerSurvivor", survivor =>
         {
@@ -131,7 +132,7 @@ public static partial class Scenes
         // The controller: clips of half a second, the run blend tree stepping twice a loop.
         animator.m_Animator.DefaultState = "Blend Tree";
         animator.m_Animator.ClipLength = 0.5f;
-        animator.m_Animator.Events["Blend Tree"] = new System.Collections.Generic.List<(float, string)> { (0.1f, "AnimationEventFootstep"), (0.35f, "AnimationEventFootstep") };
+        animator.m_Animator.Events["Blend Tree"] = new List<(float, string)> { (0.1f, "AnimationEventFootstep"), (0.35f, "AnimationEventFootstep") };
         animator.m_Animator.BoolStates["Fire"] = "Fire";
         animator.m_Animator.BoolStates["Dead"] = "Dead";
         root.AddComponent<PlayerNetwork>();
@@ -169,7 +170,7 @@ public static partial class Scenes
         {
             foreach (string effect in new[] { "TransformFX", "PlayerHitFX", "PlayerDisconnectFX", "MuzzleFX", "ExplosionFX", "BulletHitFX" })
             {
-                typeof(ParticleHandler).GetField("m_" + effect).SetValue(particles, Effects[effect]);
+                typeof(ParticleHandler).GetField("m_" + effect).SetValue(particles, m_Effects[effect]);
             }
         });
         foreach (Type type in new[] { typeof(GUIHandler), typeof(GUILobbyHandler), typeof(ChatHandler), typeof(TutorialHandler), typeof(LoadingBarHandler), typeof(SpectatorHandler), typeof(HunterWaitingTimeHandler), typeof(EndScreenHandler), typeof(PropHandler), typeof(PlayerStatsHandler) })
