@@ -2,17 +2,15 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static HostRun;
 
 public class EndRoundTests
 {
     // After the early start is confirmed: a 3 s countdown, the hunters' 15 s wait, the 3-minute
     // round, 2 s before the end screen, 10 s of end screen, then the 10 s restart window.
-    private const string ToLobby = "wait 1; tap StartButton; tap SummervilleLevelButton; wait 8; ";
-    private const string ToRound = ToLobby + "tap LobbyStartGameButton; tap GreenButton; ";
     private const string ToEndScreen = ToRound + "wait 203; ";
     private const string ToRestart = ToRound + "wait 213; ";
 
-    private const string AsProp = "DEBUG_START_AS_PROP=true";
     // As a prop: to the Barrel at (2, 0, 6) beside the Crate a CPU prop hides as, or to the far
     // Barrel at (-10, 0, 6), and into its shape; self-destructing is allowed 10 s into the hunt.
     private const string HideByTheCrate = ToRound + "wait 4; drag LeftJoystick 118 -24 0.45; wait 1; tap ActionButton; wait 22.5; ";

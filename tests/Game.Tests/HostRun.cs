@@ -5,6 +5,12 @@ using System.IO;
 /// <summary>Runs the host as a player would: a fresh process fed commands on standard input.</summary>
 public static class HostRun
 {
+    // The shared ways in: a quick game on Summerville up to its lobby with CPU players, then the early start.
+    public const string ToLobby = "wait 1; tap StartButton; tap SummervilleLevelButton; wait 8; ";
+    public const string ToRound = ToLobby + "tap LobbyStartGameButton; tap GreenButton; ";
+    public const string AsProp = "DEBUG_START_AS_PROP=true";
+    public const string Flash = "  [FlashText(Clone)/Text]";
+
     public static string Run(string commands, string prefs = null, params string[] args)
     {
         string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");

@@ -1,16 +1,14 @@
 using System.IO;
 using Xunit;
+using static HostRun;
 
 public class MatchTests
 {
     // The early start's 3 s countdown has run: the round is on and the HUD shows.
-    private const string ToLobby = "wait 1; tap StartButton; tap SummervilleLevelButton; wait 8; ";
-    private const string ToRound = ToLobby + "tap LobbyStartGameButton; tap GreenButton; wait 4; ";
+    private const string ToRound = HostRun.ToRound + "wait 4; ";
     // As a prop, once the hunters' wait is over and the hunt is on.
     private const string ToHunt = ToRound + "wait 14; ";
-    private const string AsProp = "DEBUG_START_AS_PROP=true";
     private const string Sent = "  [MessagesContent/ChatTextPrefab(Clone)]";
-    private const string Flash = "  [FlashText(Clone)/Text]";
 
     [Fact]
     public void ChatWindowSendsTheMessageAndShowsItWithTheSendersName()

@@ -1,14 +1,12 @@
 using System.Linq;
 using Xunit;
+using static HostRun;
 
 public class RoundTests
 {
     // After the early start is confirmed: a 3 s countdown, then the hunters' 15 s wait.
-    private const string ToRound = "wait 1; tap StartButton; tap SummervilleLevelButton; wait 8; tap LobbyStartGameButton; tap GreenButton; ";
     // The hunt is on; the two CPU props hide as the Barrel at (2, 0, 6) and the Crate at (-6, 0, 6).
     private const string ToHunt = ToRound + "wait 19; ";
-    private const string AsProp = "DEBUG_START_AS_PROP=true";
-    private const string Flash = "  [FlashText(Clone)/Text]";
 
     /// <summary>The avatar line (with its health line) of the avatar standing at the position given, e.g. "(-6.0, 1.0, 6.0)".</summary>
     private static string Avatar(string show, string at)
