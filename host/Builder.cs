@@ -9,6 +9,9 @@ using UnityEngine;
 /// </summary>
 public static class Builder
 {
+    /// <summary>Notices whose text is scene data that the code doesn't hold: `show` names them while they are visible.</summary>
+    public static readonly HashSet<GameObject> Notices = new HashSet<GameObject>();
+
     private static int m_Cell;
     private static readonly HashSet<(Component, string)> m_Left = new HashSet<(Component, string)>();
 

@@ -168,7 +168,12 @@ public static class Commands
             Button button = o.GetComponent<Button>();
             if (button != null && button.enabled && o.transform.lossyScale.x != 0)
             {
-                Console.WriteLine("button: " + o.name + (button.IsActive() ? "" : " (inactive)") + (button is ActionButton action ? Action(action) : ""));
+                string shows = o.GetComponent<UICheckBox>() != null ? " showing " + o.GetComponent<SpriteRenderer>().sprite.name : "";
+                Console.WriteLine("button: " + o.name + (button.IsActive() ? "" : " (inactive)") + (button is ActionButton action ? Action(action) : shows));
+            }
+            if (Builder.Notices.Contains(o))
+            {
+                Console.WriteLine("notice: " + o.name + "  [" + o.transform.parent.name + "]");
             }
             Player player = o.GetComponent<Player>();
             if (player != null)

@@ -21,6 +21,27 @@ public static class Program
             {
                 Engine.PrefsPath = args[i + 1];
             }
+            else if (args[i] == "--friend")
+            {
+                string[] names = args[i + 1].Split(':');
+                Facebook.Unity.FB.AddFriend(names[0], names[1], names.Length > 2 ? names[2] : "");
+            }
+            else if (args[i] == "--room")
+            {
+                // Another player's private custom game, as Connector.CreatePrivateRoom makes it, on the server stand-in
+                // in the lobby of the region the game connects to first.
+                ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable
+                {
+                    { "name", args[i + 1] }, { "duration", DefaultSettings.DefaultDuration }, { "gameState", GameState.Lobby }, { "private", true }, { "map", Level.Smalltown }
+                };
+                Room room = GameServer.Create(CloudRegionCode.eu + "/" + DefaultSettings.Version, args[i + 1], new RoomOptions
+                {
+                    MaxPlayers = (byte)DefaultSettings.DefaultPlayerAmount,
+                    CustomRoomProperties = properties,
+                    CustomRoomPropertiesForLobby = new string[] { "name", "map", "duration", "gameState", "private" }
+                });
+                GameServer.Join(room, new PhotonPlayer(0, false));
+            }
             else if (args[i] == "--set")
             {
                 string[] pair = args[i + 1].Split('=', 2);

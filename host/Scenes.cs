@@ -100,7 +100,9 @@ public static partial class Scenes
         });
         Builder.Make<LevelSelectHandler>("LevelSelectHandler");
         Builder.Make<CustomGameHandler>("CustomGameHandler");
-        GameObject rooms = Builder.Make<CustomGameJoinHandler>("CustomGameJoinHandler").m_Rooms;
+        CustomGameJoinHandler join = Builder.Make<CustomGameJoinHandler>("CustomGameJoinHandler");
+        Builder.Notices.Add(join.m_Empty);
+        GameObject rooms = join.m_Rooms;
         Builder.Make<CustomGameJoinUIHandler>("CustomGameJoinUIHandler", null, ui =>
         {
             ui.m_FriendObjectsHolder = Builder.Node("FriendObjectsHolder", rooms).transform;

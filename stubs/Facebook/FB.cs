@@ -1,9 +1,13 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): a plain LOCAL sign-in; no Facebook service is reached.
-// Signing in makes a local account for this machine's user, and Graph calls answer from that account only.
+// Stand-in for the Facebook SDK (Facebook.Unity): a device signed in to one LOCAL account; no Facebook service is reached.
+// The account's id and names are held here; it has no friends unless the host gives it some (--friend). Init answers
+// on the next frame, sign-in and Graph calls k_AnswerDelay game seconds later; Graph calls answer from the account,
+// its friends and the app requests it has sent.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using UnityEngine;
 
 namespace Facebook.Unity
 {
@@ -79,9 +83,39 @@ namespace Facebook.Unity
         }
     }
 
+    // Runs the SDK's answers on the engine's clock, as the SDK's own plugin object does.
+    internal sealed class FacebookAnswers : MonoBehaviour
+    {
+        private static FacebookAnswers s_Instance;
+
+        internal static void Later(float delay, Action answer)
+        {
+            if (s_Instance == null)
+            {
+                GameObject go = new GameObject("UnityFacebookSDKPlugin");
+                UnityEngine.Object.DontDestroyOnLoad(go);
+                s_Instance = go.AddComponent<FacebookAnswers>();
+            }
+            s_Instance.StartCoroutine(Answer(delay, answer));
+        }
+
+        private static IEnumerator Answer(float delay, Action answer)
+        {
+            yield return delay > 0f ? new WaitForSeconds(delay) : null;
+            answer();
+        }
+    }
+
     public static class FB
     {
-        private static string m_UserName;
+        private const float k_AnswerDelay = 0.5f;
+        private const string k_UserId = "100000000000001";
+        private const string k_FirstName = "Local";
+        private const string k_LastName = "Player";
+
+        private static readonly List<Dictionary<string, object>> s_Friends = new List<Dictionary<string, object>>();
+        private static readonly Dictionary<string, Dictionary<string, object>> s_Requests = new Dictionary<string, Dictionary<string, object>>();
+        private static int s_LastRequest = 9000;
 
         public static bool IsInitialized { get; private set; }
 
@@ -90,114 +124,146 @@ namespace Facebook.Unity
             get { return AccessToken.CurrentAccessToken != null; }
         }
 
-        // Nothing to reach: ready at once. No overlay is ever shown, so onHideUnity is never called.
+        // Gives the local account a friend (the host's --friend); its picture lies on a server this machine can't reach.
+        public static void AddFriend(string id, string firstName, string lastName)
+        {
+            s_Friends.Add(new Dictionary<string, object>
+            {
+                { "id", id },
+                { "first_name", firstName },
+                { "last_name", lastName },
+                { "name", firstName + " " + lastName },
+                { "picture", new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", "https://graph.facebook.com/" + id + "/picture" } } } } }
+            });
+        }
+
+        // No overlay is ever shown, so onHideUnity is never called.
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
         {
-            IsInitialized = true;
-            if (onInitComplete != null)
+            FacebookAnswers.Later(0f, () =>
             {
-                onInitComplete();
-            }
+                IsInitialized = true;
+                if (onInitComplete != null)
+                {
+                    onInitComplete();
+                }
+            });
         }
 
-        // Signs in the local account: this machine's user, with an id derived from the user and machine names.
+        // The device's account accepts at once: signed in when the answer comes.
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            m_UserName = Environment.UserName;
-            ulong hash = 14695981039346656037UL;
-            foreach (char c in m_UserName + "@" + Environment.MachineName)
+            List<string> granted = permissions == null ? new List<string>() : new List<string>(permissions);
+            FacebookAnswers.Later(k_AnswerDelay, () =>
             {
-                hash = (hash ^ c) * 1099511628211UL;
-            }
-            AccessToken.CurrentAccessToken = new AccessToken((hash % 1000000000000000UL).ToString());
-            Dictionary<string, object> data = new Dictionary<string, object>
-            {
-                { "user_id", AccessToken.CurrentAccessToken.UserId },
-                { "granted_permissions", permissions == null ? new List<string>() : new List<string>(permissions) }
-            };
-            if (callback != null)
-            {
-                callback(new LocalResult(data));
-            }
+                AccessToken.CurrentAccessToken = new AccessToken(k_UserId);
+                if (callback != null)
+                {
+                    callback(new LocalResult(new Dictionary<string, object> { { "user_id", k_UserId }, { "granted_permissions", granted } }));
+                }
+            });
         }
 
+        // Signed out from the next frame on.
         public static void LogOut()
         {
-            AccessToken.CurrentAccessToken = null;
-            m_UserName = null;
+            FacebookAnswers.Later(0f, () => AccessToken.CurrentAccessToken = null);
         }
 
-        // Graph calls: "/me" gives the local user's asked fields, "/me/friends" an empty list (the local
-        // account has no friends); any other object does not exist here.
+        // "/me" and "/me/friends" give the asked fields of the account and its friends; "/<request id>" a sent
+        // request, which DELETE removes.
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
-            LocalResult result;
+            FacebookAnswers.Later(k_AnswerDelay, () =>
+            {
+                LocalResult result = Graph(query, method);
+                if (callback != null)
+                {
+                    callback(result);
+                }
+            });
+        }
+
+        private static LocalResult Graph(string query, HttpMethod method)
+        {
             string[] parts = query.Split('?');
             string path = parts[0].TrimEnd('/');
             if (!IsLoggedIn)
             {
-                result = LocalResult.Failed("An active access token must be used to query information about the current user.");
+                return LocalResult.Failed("An active access token must be used to query information about the current user.");
             }
-            else if (method == HttpMethod.GET && path == "/me")
+            if (method == HttpMethod.GET && path == "/me")
             {
-                Dictionary<string, object> user = new Dictionary<string, object>();
-                foreach (string field in Fields(parts))
+                return new LocalResult(Pick(new Dictionary<string, object>
                 {
-                    object value = field == "first_name" || field == "name" ? m_UserName : field == "last_name" ? string.Empty : null;
-                    if (value != null)
-                    {
-                        user[field] = value;
-                    }
+                    { "id", k_UserId }, { "first_name", k_FirstName }, { "last_name", k_LastName }, { "name", k_FirstName + " " + k_LastName }
+                }, parts));
+            }
+            if (method == HttpMethod.GET && path == "/me/friends")
+            {
+                return new LocalResult(new Dictionary<string, object> { { "data", s_Friends.ConvertAll(friend => (object)Pick(friend, parts)) } });
+            }
+            string id = path.TrimStart('/');
+            if (s_Requests.ContainsKey(id))
+            {
+                if (method == HttpMethod.DELETE)
+                {
+                    s_Requests.Remove(id);
+                    return new LocalResult(new Dictionary<string, object> { { "success", true } });
                 }
-                user["id"] = AccessToken.CurrentAccessToken.UserId;
-                result = new LocalResult(user);
+                return new LocalResult(s_Requests[id]);
             }
-            else if (method == HttpMethod.GET && path == "/me/friends")
-            {
-                result = new LocalResult(new Dictionary<string, object> { { "data", new List<object>() } });
-            }
-            else
-            {
-                result = LocalResult.Failed("Object with ID '" + path.TrimStart('/') + "' does not exist.");
-            }
-            if (callback != null)
-            {
-                callback(result);
-            }
+            return LocalResult.Failed("Object with ID '" + id + "' does not exist.");
         }
 
-        private static string[] Fields(string[] queryParts)
+        // The fields asked for with "fields=" (the name when none are asked), and always the id.
+        private static Dictionary<string, object> Pick(Dictionary<string, object> source, string[] queryParts)
         {
+            string[] fields = new string[] { "name" };
             if (queryParts.Length > 1)
             {
                 foreach (string arg in queryParts[1].Split('&'))
                 {
                     if (arg.StartsWith("fields="))
                     {
-                        return arg.Substring(7).Split(',');
+                        fields = arg.Substring(7).Split(',');
                     }
                 }
             }
-            return new string[] { "name" };
+            Dictionary<string, object> picked = new Dictionary<string, object> { { "id", source["id"] } };
+            foreach (string field in fields)
+            {
+                if (source.ContainsKey(field))
+                {
+                    picked[field] = source[field];
+                }
+            }
+            return picked;
         }
 
         // The game was not opened from a link: an empty answer.
         public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)
         {
-            if (callback != null)
-            {
-                callback(new LocalResult(new Dictionary<string, object>()));
-            }
+            FacebookAnswers.Later(0f, () => callback(new LocalResult(new Dictionary<string, object>())));
         }
 
-        // No request dialog can be shown: the request is cancelled.
+        // No friend picker can be shown: the request is kept under a new id, as sent, and printed.
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null,
             IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "",
             FacebookDelegate<IAppRequestResult> callback = null)
         {
+            string id = (++s_LastRequest).ToString();
+            s_Requests[id] = new Dictionary<string, object>
+            {
+                { "id", id },
+                { "message", message },
+                { "data", data },
+                { "from", new Dictionary<string, object> { { "id", k_UserId }, { "name", k_FirstName + " " + k_LastName } } }
+            };
+            Engine.Output("[facebook] app request " + id + " \"" + title + "\": " + message + " data=" + data);
             if (callback != null)
             {
-                callback(new LocalResult(new Dictionary<string, object> { { "cancelled", true } }, null, true));
+                callback(new LocalResult(new Dictionary<string, object> { { "request", id } }));
             }
         }
     }

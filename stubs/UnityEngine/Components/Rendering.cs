@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine (rendering): renderers, meshes, materials, shaders, sprites, textures, text meshes, lights, particles, gizmos.
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace UnityEngine
@@ -172,6 +174,10 @@ namespace UnityEngine
         // pivot is normalised (0..1 of the rect).
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
+            if (texture != null && (rect.x + rect.width > texture.width || rect.y + rect.height > texture.height))
+            {
+                throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Could not create sprite ({0:F6}, {1:F6}, {2:F6}, {3:F6}) from a {4}x{5} texture.", rect.x, rect.y, rect.width, rect.height, texture.width, texture.height));
+            }
             return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, m_Pivot = pivot, name = texture != null ? texture.name : "Sprite" };
         }
 
