@@ -1,8 +1,11 @@
-// Stand-in for the MoPub ads SDK (MoPubBase, MoPubAndroid, MoPubManager): a device with no ad network.
-// The SDK initialises (that part is local), but ad requests reach no ad server: they stay unanswered,
-// so no banner or interstitial ever loads or shows. (Answering "no fill" would make the game re-request
-// an interstitial every second for ever.)
+// Stand-in for the MoPub ads SDK (MoPubBase, MoPubAndroid, MoPubManager): an ad network that prints what the game asks of it.
+// Banners are created, shown and hidden (printed, never filled). An interstitial request is filled
+// k_LoadSeconds later; a shown one is closed by its viewer k_ViewSeconds later. As the SDK does, the
+// manager object sends its events on a later frame, never inside the call that asked for them.
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
 
 public class MoPubBase
 {
@@ -19,6 +22,11 @@ public class MoPubBase
 
 public class MoPubAndroid : MoPubBase
 {
+    private const float k_LoadSeconds = 2f;
+    private const float k_ViewSeconds = 2f;
+
+    private static readonly HashSet<string> s_Loaded = new HashSet<string>();
+
     public static void InitializeSdk(SdkConfiguration config)
     {
         MoPubManager.SdkInitialized(config.AdUnitId);
@@ -38,22 +46,36 @@ public class MoPubAndroid : MoPubBase
 
     public static void CreateBanner(string adUnitId, AdPosition position)
     {
+        Engine.Output("[ads] banner created " + adUnitId + " at " + position);
     }
 
     public static void ShowBanner(string adUnitId, bool shouldShow)
     {
+        Engine.Output("[ads] banner " + (shouldShow ? "shown " : "hidden ") + adUnitId);
     }
 
     public static void RequestInterstitialAd(string adUnitId, string keywords, string userDataKeywords)
     {
+        Engine.Output("[ads] interstitial requested " + adUnitId);
+        MoPubManager.Later(k_LoadSeconds, "interstitial loaded " + adUnitId, () =>
+        {
+            s_Loaded.Add(adUnitId);
+            MoPubManager.InterstitialLoaded(adUnitId);
+        });
     }
 
     public static void ShowInterstitialAd(string adUnitId)
     {
+        if (!s_Loaded.Remove(adUnitId))
+        {
+            return;
+        }
+        MoPubManager.Later(0f, "interstitial shown " + adUnitId, () => MoPubManager.InterstitialShown(adUnitId));
+        MoPubManager.Later(k_ViewSeconds, "interstitial dismissed " + adUnitId, () => MoPubManager.InterstitialDismissed(adUnitId));
     }
 }
 
-public static class MoPubManager
+public class MoPubManager : MonoBehaviour
 {
 #pragma warning disable 67
     public static event Action<string> OnSdkInitializedEvent;
@@ -81,11 +103,29 @@ public static class MoPubManager
     public static event Action<string> OnRewardedVideoLeavingApplicationEvent;
 #pragma warning restore 67
 
-    internal static void SdkInitialized(string adUnitId)
+    private static MoPubManager s_Instance;
+
+    internal static void SdkInitialized(string adUnitId) => OnSdkInitializedEvent?.Invoke(adUnitId);
+    internal static void InterstitialLoaded(string adUnitId) => OnInterstitialLoadedEvent?.Invoke(adUnitId);
+    internal static void InterstitialShown(string adUnitId) => OnInterstitialShownEvent?.Invoke(adUnitId);
+    internal static void InterstitialDismissed(string adUnitId) => OnInterstitialDismissedEvent?.Invoke(adUnitId);
+
+    // The SDK's hidden object, kept across scene loads: after the seconds given (at least a frame) it prints the note and sends the event.
+    internal static void Later(float seconds, string note, Action send)
     {
-        if (OnSdkInitializedEvent != null)
+        if (s_Instance == null)
         {
-            OnSdkInitializedEvent(adUnitId);
+            GameObject go = new GameObject("MoPubManager");
+            s_Instance = go.AddComponent<MoPubManager>();
+            DontDestroyOnLoad(go);
         }
+        s_Instance.StartCoroutine(Send(seconds, note, send));
+    }
+
+    private static IEnumerator Send(float seconds, string note, Action send)
+    {
+        yield return new WaitForSeconds(seconds);
+        Engine.Output("[ads] " + note);
+        send();
     }
 }
