@@ -79,9 +79,9 @@ public class FeedbackHandler : MonoBehaviour
 	{
 		string output = DefaultSettings.MenuFeedbackToastBad;
 		bool showMarket = false;
-		// Rating is a zero-based star index, so 4 means the fifth star; with five stars only the
-		// top rating goes to the store.
-		if (m_Rating >= 4) 
+		// Rating is a zero-based star index, so 3 means the fourth star; four and five stars go to
+		// the store.
+		if (m_Rating >= 3) 
 		{
 			output = DefaultSettings.MenuFeedbackToastGood;
 			showMarket = true;
