@@ -1,0 +1,112 @@
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Xunit;
+using static HostRun;
+
+public class ServicesTests
+{
+    private const string Store = "[url] market://details?id=com.example.app";
+
+    [Fact]
+    public void NewerVersionOnTheServerAsksOnceADayAndOkOpensTheStore()
+    {
+        // The version server on this machine: each GET gets the same newer version.
+        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        Task.Run(() =>
+        {
+            while (true)
+            {
+                using TcpClient client = server.AcceptTcpClient();
+                using StreamReader request = new StreamReader(client.GetStream());
+                while (request.ReadLine() is string line && line.Length > 0)
+                {
+                }
+                client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 21\r\nConnection: close\r\n\r\n{\"version\":\"99.0.0\"}\n"));
+            }
+        });
+        string url = "VersionCheckAndroidURL=http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/android.json";
+        string prefs = Path.GetTempFileName();
+
+        string first = Run("wait 1; show; tap GreenButton; show", prefs, "--set", url);
+        string again = Run("wait 1; show", prefs, "--set", url);
+        server.Stop();
+        string down = Run("wait 1; show", null, "--set", url);
+
+        string[] shows = Shows(first);
+        Assert.Contains("text: A new version was found, update now?", shows[1]);
+        Assert.Contains(Store, first);
+        Assert.DoesNotContain("new version", shows[2]);
+        Assert.Contains("i LastVersionCheck ", File.ReadAllText(prefs));
+        Assert.DoesNotContain("new version", again);
+        Assert.DoesNotContain("new version", down);
+    }
+
+    [Fact]
+    public void RatingPromptOpensOnceWithTheTopStarAndSendsRatersByTheirStars()
+    {
+        string poorPrefs = Path.GetTempFileName();
+        string goodPrefs = Path.GetTempFileName();
+        File.WriteAllText(poorPrefs, "i GamesPlayed 2\ni SecondsPlayed 90\n");
+        File.Copy(poorPrefs, goodPrefs, true);
+
+        string poor = Run("wait 1; show; tap Star2; tap YesButton; show; wait 2", poorPrefs);
+        string good = Run("wait 1; tap Star4; tap YesButton; show; wait 2", goodPrefs);
+        string again = Run("wait 1; show", poorPrefs);
+
+        string[] shows = Shows(poor);
+        Assert.Contains("text: Awesome!!!  [Holder/OutputText]", shows[1]);
+        Assert.Contains("text: Please tell us how to improve!", shows[2]);
+        Assert.Contains("[url] https://feedback.example/", poor);
+        Assert.Contains("text: Please leave your comment on the store!", good);
+        Assert.Contains(Store, good);
+        Assert.DoesNotContain("button: Star1", again);
+    }
+
+    [Fact]
+    public void CountryLookupFailsHereAndASavedCountryCodeFlagsThePlayer()
+    {
+        string prefs = Path.GetTempFileName();
+
+        string unknown = Run(ToLobby + "show", prefs);
+        File.AppendAllText(prefs, "s countryCode de\n");
+        string saved = Run(ToLobby + "show; tap LobbyStartGameButton; tap GreenButton; wait 4; show", prefs);
+
+        Assert.Contains("[error] SystemHandler => Unable to get country code.", unknown);
+        Assert.Contains("text: Player  [HunterPlayer1/NameRenderer]", unknown);
+        Assert.DoesNotContain("  [HunterPlayer1]\n", unknown);
+        Assert.Contains("flag: country_flag_de  [HunterPlayer1]", Shows(saved)[1]);
+        Assert.Matches(@"avatar: Player at .*\n.*\nflag: country_flag_de  \[NameTag\]", Shows(saved)[2]);
+    }
+
+    [Fact]
+    public void BannerFollowsMenuLobbyAndRoundAndInterstitialsHoldTheLoadingScreenAndFollowTheMatch()
+    {
+        string output = Run("wait 4; tap StartButton; tap SummervilleLevelButton; wait 10; tap LobbyStartGameButton; tap GreenButton; wait 225");
+
+        string[] asked = Regex.Matches(output, @"^\[(scene|ads)\] (?!.*(created|requested|loaded)).*", RegexOptions.Multiline).Select(m => m.Value).ToArray();
+        string banner = " YOUR_GOOGLE_BANNER_PHONE_ID", interstitial = " YOUR_GOOGLE_INTERSTITIAL_PHONE_ID";
+        Assert.Equal(new[]
+        {
+            "[scene] Menu", "[ads] banner hidden" + banner,
+            "[scene] LoadingScreen", "[ads] interstitial shown" + interstitial, "[ads] interstitial dismissed" + interstitial,
+            "[scene] Summerville", "[ads] banner shown" + banner, "[ads] banner hidden" + banner,
+            "[ads] banner shown" + banner, "[ads] interstitial shown" + interstitial, "[ads] interstitial dismissed" + interstitial,
+        }, asked);
+    }
+
+    [Fact]
+    public void EachLaunchSchedulesTheNotificationsWithTheirDelaysAndAMessage()
+    {
+        string output = Run("wait 1");
+
+        MatchCollection scheduled = Regex.Matches(output, @"\[notification\] (\d) scheduled in (\d+ s(, then every \d+ s)?): Hunt for Props: (.+)");
+        Assert.Equal(new[] { "259200 s", "864000 s", "1468800 s", "2073600 s", "2678400 s", "5270400 s, then every 2592000 s" }, scheduled.Select(m => m.Groups[2].Value));
+        Assert.All(scheduled, m => Assert.Contains(m.Groups[4].Value, DefaultSettings.NotificationMessages));
+    }
+}
