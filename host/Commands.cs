@@ -161,7 +161,7 @@ public static class Commands
                 Console.WriteLine("text: " + text.Replace("\n", "\\n") + "  [" + (o.transform.parent != null ? o.transform.parent.name + "/" : "") + o.name + "]" + (alpha < 1 ? string.Format(CultureInfo.InvariantCulture, " (faded {0:0.00})", Mathf.Max(alpha, 0)) : ""));
             }
             SpriteRenderer flag = o.GetComponent<SpriteRenderer>();
-            if (flag != null && flag.enabled && flag.sprite != null && flag.sprite.name.StartsWith("country_flag_"))
+            if (flag != null && flag.enabled && flag.sprite != null && (flag.sprite.name.StartsWith("country_flag_") || flag.sprite == ResourceHandler.Instance.GetUnknownFlagSprite()))
             {
                 Console.WriteLine("flag: " + flag.sprite.name + "  [" + o.transform.parent.name + "]");
             }

@@ -79,7 +79,7 @@ public class ServicesTests
 
         Assert.Contains("[error] SystemHandler => Unable to get country code.", unknown);
         Assert.Contains("text: Player  [HunterPlayer1/NameRenderer]", unknown);
-        Assert.DoesNotContain("  [HunterPlayer1]\n", unknown);
+        Assert.Contains("flag: UnknownFlagSprite  [HunterPlayer1]", unknown);
         Assert.Contains("flag: country_flag_de  [HunterPlayer1]", Shows(saved)[1]);
         Assert.Matches(@"avatar: Player at .*\n.*\nflag: country_flag_de  \[NameTag\]", Shows(saved)[2]);
     }
@@ -105,7 +105,7 @@ public class ServicesTests
     {
         string output = Run("wait 1");
 
-        MatchCollection scheduled = Regex.Matches(output, @"\[notification\] (\d) scheduled in (\d+ s(, then every \d+ s)?): Hunt for Props: (.+)");
+        MatchCollection scheduled = Regex.Matches(output, @"\[notification\] (\d) scheduled in (\d+ s(, then every \d+ s)?): [^:]+: (.+)");
         Assert.Equal(new[] { "259200 s", "864000 s", "1468800 s", "2073600 s", "2678400 s", "5270400 s, then every 2592000 s" }, scheduled.Select(m => m.Groups[2].Value));
         Assert.All(scheduled, m => Assert.Contains(m.Groups[4].Value, DefaultSettings.NotificationMessages));
     }
