@@ -3,7 +3,6 @@
 // on the next frame, sign-in and Graph calls k_AnswerDelay game seconds later; Graph calls answer from the account,
 // its friends and the app requests it has sent.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Text.Encodings.Web;
 using System.Text.Json;
@@ -83,29 +82,6 @@ namespace Facebook.Unity
         }
     }
 
-    // Runs the SDK's answers on the engine's clock, as the SDK's own plugin object does.
-    internal sealed class FacebookAnswers : MonoBehaviour
-    {
-        private static FacebookAnswers s_Instance;
-
-        internal static void Later(float delay, Action answer)
-        {
-            if (s_Instance == null)
-            {
-                GameObject go = new GameObject("UnityFacebookSDKPlugin");
-                UnityEngine.Object.DontDestroyOnLoad(go);
-                s_Instance = go.AddComponent<FacebookAnswers>();
-            }
-            s_Instance.StartCoroutine(Answer(delay, answer));
-        }
-
-        private static IEnumerator Answer(float delay, Action answer)
-        {
-            yield return delay > 0f ? new WaitForSeconds(delay) : null;
-            answer();
-        }
-    }
-
     public static class FB
     {
         private const float k_AnswerDelay = 0.5f;
@@ -140,7 +116,7 @@ namespace Facebook.Unity
         // No overlay is ever shown, so onHideUnity is never called.
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
         {
-            FacebookAnswers.Later(0f, () =>
+            Engine.Later(0f, () =>
             {
                 IsInitialized = true;
                 if (onInitComplete != null)
@@ -154,7 +130,7 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             List<string> granted = permissions == null ? new List<string>() : new List<string>(permissions);
-            FacebookAnswers.Later(k_AnswerDelay, () =>
+            Engine.Later(k_AnswerDelay, () =>
             {
                 AccessToken.CurrentAccessToken = new AccessToken(k_UserId);
                 if (callback != null)
@@ -167,14 +143,14 @@ namespace Facebook.Unity
         // Signed out from the next frame on.
         public static void LogOut()
         {
-            FacebookAnswers.Later(0f, () => AccessToken.CurrentAccessToken = null);
+            Engine.Later(0f, () => AccessToken.CurrentAccessToken = null);
         }
 
         // "/me" and "/me/friends" give the asked fields of the account and its friends; "/<request id>" a sent
         // request, which DELETE removes.
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null)
         {
-            FacebookAnswers.Later(k_AnswerDelay, () =>
+            Engine.Later(k_AnswerDelay, () =>
             {
                 LocalResult result = Graph(query, method);
                 if (callback != null)
@@ -244,7 +220,7 @@ namespace Facebook.Unity
         // The game was not opened from a link: an empty answer.
         public static void GetAppLink(FacebookDelegate<IAppLinkResult> callback)
         {
-            FacebookAnswers.Later(0f, () => callback(new LocalResult(new Dictionary<string, object>())));
+            Engine.Later(0f, () => callback(new LocalResult(new Dictionary<string, object>())));
         }
 
         // No friend picker can be shown: the request is kept under a new id, as sent, and printed.

@@ -3,7 +3,6 @@
 // k_LoadSeconds later; a shown one is closed by its viewer k_ViewSeconds later. As the SDK does, the
 // manager object sends its events on a later frame, never inside the call that asked for them.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -75,7 +74,7 @@ public class MoPubAndroid : MoPubBase
     }
 }
 
-public class MoPubManager : MonoBehaviour
+public static class MoPubManager
 {
 #pragma warning disable 67
     public static event Action<string> OnSdkInitializedEvent;
@@ -103,29 +102,18 @@ public class MoPubManager : MonoBehaviour
     public static event Action<string> OnRewardedVideoLeavingApplicationEvent;
 #pragma warning restore 67
 
-    private static MoPubManager s_Instance;
-
     internal static void SdkInitialized(string adUnitId) => OnSdkInitializedEvent?.Invoke(adUnitId);
     internal static void InterstitialLoaded(string adUnitId) => OnInterstitialLoadedEvent?.Invoke(adUnitId);
     internal static void InterstitialShown(string adUnitId) => OnInterstitialShownEvent?.Invoke(adUnitId);
     internal static void InterstitialDismissed(string adUnitId) => OnInterstitialDismissedEvent?.Invoke(adUnitId);
 
-    // The SDK's hidden object, kept across scene loads: after the seconds given (at least a frame) it prints the note and sends the event.
+    // After the seconds given (at least a frame), as the SDK's hidden object does: prints the note and sends the event.
     internal static void Later(float seconds, string note, Action send)
     {
-        if (s_Instance == null)
+        Engine.Later(seconds, () =>
         {
-            GameObject go = new GameObject("MoPubManager");
-            s_Instance = go.AddComponent<MoPubManager>();
-            DontDestroyOnLoad(go);
-        }
-        s_Instance.StartCoroutine(Send(seconds, note, send));
-    }
-
-    private static IEnumerator Send(float seconds, string note, Action send)
-    {
-        yield return new WaitForSeconds(seconds);
-        Engine.Output("[ads] " + note);
-        send();
+            Engine.Output("[ads] " + note);
+            send();
+        });
     }
 }

@@ -24,6 +24,7 @@ namespace UnityEngine
         public static Vector3 MousePosition;
         public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static string PrefsPath;
+        private static SdkAnswers s_Answers;
 
         internal static readonly List<GameObject> s_Objects = new List<GameObject>();
         internal static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
@@ -60,6 +61,25 @@ namespace UnityEngine
         }
 
         public static void RegisterScene(string name, Action build) => s_Scenes[name] = build;
+
+        // An outside SDK's answer, after the seconds given (at least a frame), sent from a hidden
+        // object kept across scene loads, as the SDKs' own plugin objects send theirs.
+        internal static void Later(float seconds, Action answer)
+        {
+            if (s_Answers == null)
+            {
+                GameObject go = new GameObject("SdkAnswers");
+                Object.DontDestroyOnLoad(go);
+                s_Answers = go.AddComponent<SdkAnswers>();
+            }
+            s_Answers.StartCoroutine(Answer(seconds, answer));
+        }
+
+        private static IEnumerator Answer(float seconds, Action answer)
+        {
+            yield return new WaitForSeconds(seconds);
+            answer();
+        }
 
         // A GameObject given here becomes a prefab asset: out of the scene, no life cycle, kept across loads.
         public static void AddResource(string path, Object asset)
@@ -587,5 +607,9 @@ namespace UnityEngine
                 Call(b, m, m?.GetParameters().Length == 1 ? new object[] { 0 } : null);
             }
         }
+    }
+
+    internal sealed class SdkAnswers : MonoBehaviour
+    {
     }
 }
