@@ -34,7 +34,7 @@ public static class Program
                 {
                     { "name", args[i + 1] }, { "duration", DefaultSettings.DefaultDuration }, { "gameState", GameState.Lobby }, { "private", true }, { "map", Level.Smalltown }
                 };
-                Room room = GameServer.Create(CloudRegionCode.eu + "/" + DefaultSettings.Version, args[i + 1], new RoomOptions
+                Room room = GameServer.Create(GameServer.Lobby(CloudRegionCode.eu, DefaultSettings.Version), args[i + 1], new RoomOptions
                 {
                     MaxPlayers = (byte)DefaultSettings.DefaultPlayerAmount,
                     CustomRoomProperties = properties,

@@ -17,7 +17,9 @@ internal static class GameServer
         return new Guid(bytes).ToString();
     }
 
-    // lobby: region and game version; rooms of other lobbies are not seen.
+    // A lobby is a region and a game version; rooms of other lobbies are not seen.
+    internal static string Lobby(CloudRegionCode region, string version) => region + "/" + version;
+
     internal static Room Find(string lobby, string name) => s_Rooms.Find(r => r.m_Lobby == lobby && r.m_Name == name);
 
     internal static Room Create(string lobby, string name, RoomOptions options)

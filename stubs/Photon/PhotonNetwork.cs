@@ -183,7 +183,7 @@ public static class PhotonNetwork
 
     // ---- matchmaking (answers on the next tick) ----
 
-    private static string Lobby => networkingPeer.m_Region + "/" + s_Version;
+    private static string Lobby => GameServer.Lobby(networkingPeer.m_Region, s_Version);
 
     public static RoomInfo[] GetRoomList() => s_InLobby ? GameServer.List(Lobby) : new RoomInfo[0];
 
