@@ -171,6 +171,11 @@ public static class Commands
                 string shows = o.GetComponent<UICheckBox>() != null ? " showing " + o.GetComponent<SpriteRenderer>().sprite.name : "";
                 Console.WriteLine("button: " + o.name + (button.IsActive() ? "" : " (inactive)") + (button is ActionButton action ? Action(action) : shows));
             }
+            Light light = o.GetComponent<Light>();
+            if (light != null)
+            {
+                Console.WriteLine("light: shadows " + light.shadows);
+            }
             if (Builder.Notices.Contains(o))
             {
                 Console.WriteLine("notice: " + o.name + "  [" + o.transform.parent.name + "]");

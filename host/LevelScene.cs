@@ -150,7 +150,8 @@ public static partial class Scenes
     private static void BuildLevel(Level level)
     {
         m_ViewID = 0;
-        Common();
+        // The level's sun, whose shadows the settings switch.
+        Common(settings => settings.m_Light = Builder.Make<Light>("Sun"));
         Builder.Make<LevelSettings>("LevelSettings", null, settings =>
         {
             settings.Level = level;
@@ -173,7 +174,7 @@ public static partial class Scenes
                 typeof(ParticleHandler).GetField("m_" + effect).SetValue(particles, m_Effects[effect]);
             }
         });
-        foreach (Type type in new[] { typeof(GUIHandler), typeof(GUILobbyHandler), typeof(ChatHandler), typeof(TutorialHandler), typeof(LoadingBarHandler), typeof(SpectatorHandler), typeof(HunterWaitingTimeHandler), typeof(EndScreenHandler), typeof(PropHandler), typeof(PlayerStatsHandler) })
+        foreach (Type type in new[] { typeof(GUIHandler), typeof(GUILobbyHandler), typeof(ChatHandler), typeof(TutorialHandler), typeof(LoadingBarHandler), typeof(SpectatorHandler), typeof(HunterWaitingTimeHandler), typeof(EndScreenHandler), typeof(PropHandler), typeof(PlayerStatsHandler), typeof(FPSHandler) })
         {
             Builder.Add(Builder.Node(type.Name), type);
         }

@@ -10,8 +10,8 @@ public static partial class Scenes
         RegisterLevels();
     }
 
-    /// <summary>What every scene with buttons holds: the GUI camera, touch input and sound.</summary>
-    private static void Common()
+    /// <summary>What every scene with buttons holds: the GUI camera, touch input, sound and the settings panel (settings wires what it holds only in this scene).</summary>
+    private static void Common(Action<SettingsHandler> settings)
     {
         Builder.ResetCells();
         Builder.Make<GUICameraHandler>("GUICamera", null, handler =>
@@ -33,7 +33,7 @@ public static partial class Scenes
             resources.m_PingSprite = new[] { Builder.Blank("Ping1"), Builder.Blank("Ping2"), Builder.Blank("Ping3") };
         });
         Builder.Make<PhotonEventHandler>("PhotonEventHandler");
-        Settings(null);
+        Settings(settings);
         Builder.Make<AlertHandler>("AlertHandler", null, alert =>
         {
             alert.transform.position = new Vector3(0, 0, -2);
@@ -52,7 +52,6 @@ public static partial class Scenes
             settings.m_MusicSlider = Slider("MusicSlider", settings, -4.2f, 100);
             settings.m_SFXSlider = Slider("SFXSlider", settings, -3.4f, 100);
             settings.m_FXSlider = Slider("FXSlider", settings, -2.6f, 10);
-            Builder.Leave(settings, "m_ShadowsCheckBox");
             wire?.Invoke(settings);
         });
     }
@@ -73,7 +72,7 @@ public static partial class Scenes
 
     private static void Menu()
     {
-        Common();
+        Common(settings => Builder.Leave(settings, "m_Light"));
         GameObject managers = Builder.Node("Managers");
         managers.AddComponent<DontDestroy>();
         foreach (Type type in new[] { typeof(Preferences), typeof(SystemHandeler), typeof(AdHandler), typeof(FacebookHandler), typeof(EveryplayHandler), typeof(NotificationHandler) })

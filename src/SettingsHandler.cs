@@ -37,6 +37,8 @@ public class SettingsHandler : MonoBehaviour {
 
 		m_MusicSlider.changeDelegate 			+= OnMusicValueChange;
 		m_SFXSlider.changeDelegate 				+= OnSFXValueChange;
+		if (m_ShadowsCheckBox != null) m_ShadowsCheckBox.changeDelegate	+= OnShadowsValueChange;
+		if (m_FXSlider) m_FXSlider.changeDelegate 				+= OnFXValueChange;
 	}
 
 	public void Update () {
@@ -127,8 +129,8 @@ public class SettingsHandler : MonoBehaviour {
 		m_CheckFPSIntervalTimer.Initialize (PhotonNetwork.time, DefaultSettings.GameCheckFPSSettingsInterval, gameObject, "CheckForFPS", false);
 		m_FPSMeasured++;
 		m_TotalFPS += FPSHandler.Instance.GetFPS ();
-		// Shadows are turned on while the average FPS stays at or below the minimum.
-		EnableShadows ((m_TotalFPS / m_FPSMeasured) <= DefaultSettings.GameCheckFPSSettingsMinimum);
+		// Shadows stay on while the average FPS is above the minimum, and go off when it falls to it or below.
+		EnableShadows ((m_TotalFPS / m_FPSMeasured) > DefaultSettings.GameCheckFPSSettingsMinimum);
 	}
 
 	public void StopCheckForFPS () {

@@ -133,6 +133,37 @@ public class MatchTests
     }
 
     [Fact]
+    public void FXSliderAndShadowsCheckBoxSaveTheirPrefsAndSwitchTheLevelsShadows()
+    {
+        string prefs = Path.GetTempFileName();
+        File.WriteAllText(prefs, "i CheckedFPS 1\n");
+
+        string output = HostRun.Run(ToRound + "tap SettingsButton; drag FXSlider/SliderBarButton -60 0 0.2; show; tap ShadowsCheckBox; show", prefs);
+
+        string[] shows = HostRun.Shows(output);
+        Assert.Contains("text: 7  [FXSlider/ValueTextMesh]", shows[1]);
+        Assert.Contains("button: ShadowsCheckBox showing CheckedSprite", shows[1]);
+        Assert.Contains("light: shadows Soft", shows[1]);
+        Assert.Contains("button: ShadowsCheckBox showing UncheckedSprite", shows[2]);
+        Assert.Contains("light: shadows None", shows[2]);
+        Assert.Contains("f Particles 0.7\ni Shadows 0", File.ReadAllText(prefs));
+    }
+
+    [Fact]
+    public void FirstRoundMeasuresTheFPSOnceAndKeepsShadowsOnAboveTheMinimum()
+    {
+        string prefs = Path.GetTempFileName();
+
+        string first = HostRun.Run(ToRound + "show; wait 10", prefs);
+        string saved = File.ReadAllText(prefs);
+        string next = HostRun.Run(ToRound + "show", prefs);
+
+        Assert.Contains("light: shadows Soft", HostRun.Shows(first)[1]);
+        Assert.Contains("i CheckedFPS 1", saved);
+        Assert.Contains("light: shadows None", HostRun.Shows(next)[1]);
+    }
+
+    [Fact]
     public void LobbyCloseButtonAsksToExitCancelStaysAndOkLeaves()
     {
         string output = HostRun.Run(ToLobby + "tap LobbyCloseButton; show; tap GreyButton; wait 1; show; tap LobbyCloseButton; tap GreenButton; wait 2; show");
