@@ -37,6 +37,9 @@ public static class DefaultSettings
 	//Version checking
 	public static string VersionCheckAndroidURL     = "http://updates.example/_update/android.json";
 	public static string VersionCheckiOSURL         = "http://updates.example/_update/ios.json";
+
+	//Country lookup
+	public static string CountryCodeURL             = "https://api.ipgeolocation.io/ipgeo?apiKey=YOUR_API_KEY";
 	
 	//Notifications
 	public static string NotificationTitle          = "Hunt for Props";

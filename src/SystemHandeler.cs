@@ -254,7 +254,7 @@ public class SystemHandeler : MonoBehaviour {
         {
             isCountryCodeRequesting = true;
 
-            StartCoroutine(GetCountryCodeRequest("https://api.ipgeolocation.io/ipgeo?apiKey=YOUR_API_KEY"));
+            StartCoroutine(GetCountryCodeRequest(DefaultSettings.CountryCodeURL));
         }
     }
 

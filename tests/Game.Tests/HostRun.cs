@@ -24,6 +24,9 @@ public static class HostRun
         start.ArgumentList.Add(host);
         start.ArgumentList.Add("--prefs");
         start.ArgumentList.Add(prefs ?? Path.GetTempFileName());
+        // The country lookup asks a closed port on this machine, unless a test sets a server of its own.
+        start.ArgumentList.Add("--set");
+        start.ArgumentList.Add("CountryCodeURL=http://127.0.0.1:1/");
         foreach (string arg in args)
         {
             start.ArgumentList.Add(arg);

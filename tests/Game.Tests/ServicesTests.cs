@@ -15,22 +15,8 @@ public class ServicesTests
     [Fact]
     public void NewerVersionOnTheServerAsksOnceADayAndOkOpensTheStore()
     {
-        // The version server on this machine: each GET gets the same newer version.
-        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
-        server.Start();
-        Task.Run(() =>
-        {
-            while (true)
-            {
-                using TcpClient client = server.AcceptTcpClient();
-                using StreamReader request = new StreamReader(client.GetStream());
-                while (request.ReadLine() is string line && line.Length > 0)
-                {
-                }
-                client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 21\r\nConnection: close\r\n\r\n{\"version\":\"99.0.0\"}\n"));
-            }
-        });
-        string url = "VersionCheckAndroidURL=http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + "/android.json";
+        TcpListener server = Serve("{\"version\":\"99.0.0\"}\n");
+        string url = Setting("VersionCheckAndroidURL", server, "/android.json");
         string prefs = Path.GetTempFileName();
 
         string first = Run("wait 1; show; tap GreenButton; show", prefs, "--set", url);
@@ -69,19 +55,24 @@ public class ServicesTests
     }
 
     [Fact]
-    public void CountryLookupFailsHereAndASavedCountryCodeFlagsThePlayer()
+    public void CountryLookupSavesTheServersCodeAndKeepsItWhenTheServerIsDown()
     {
+        TcpListener server = Serve("{\"country_code2\":\"DE\"}");
+        string url = Setting("CountryCodeURL", server, "/ipgeo");
         string prefs = Path.GetTempFileName();
 
-        string unknown = Run(ToLobby + "show", prefs);
-        File.AppendAllText(prefs, "s countryCode de\n");
-        string saved = Run(ToLobby + "show; tap LobbyStartGameButton; tap GreenButton; wait 4; show", prefs);
+        string found = Run(ToLobby + "show; tap LobbyStartGameButton; tap GreenButton; wait 4; show", prefs, "--set", url);
+        server.Stop();
+        string kept = Run(ToLobby + "show", prefs, "--set", url);
+        string unknown = Run(ToLobby + "show", null, "--set", url);
 
-        Assert.Contains("[error] SystemHandler => Unable to get country code.", unknown);
-        Assert.Contains("text: Player  [HunterPlayer1/NameRenderer]", unknown);
+        Assert.Contains("SystemHandler => Received country code: de", found);
+        Assert.Contains("s countryCode de", File.ReadAllText(prefs));
+        Assert.Contains("flag: country_flag_de  [HunterPlayer1]", Shows(found)[1]);
+        Assert.Matches(@"avatar: Player at .*\n.*\nflag: country_flag_de  \[NameTag\]", Shows(found)[2]);
+        Assert.Contains("[error] SystemHandler => Unable to get country code.", kept);
+        Assert.Contains("flag: country_flag_de  [HunterPlayer1]", kept);
         Assert.Contains("flag: UnknownFlagSprite  [HunterPlayer1]", unknown);
-        Assert.Contains("flag: country_flag_de  [HunterPlayer1]", Shows(saved)[1]);
-        Assert.Matches(@"avatar: Player at .*\n.*\nflag: country_flag_de  \[NameTag\]", Shows(saved)[2]);
     }
 
     [Fact]
@@ -108,5 +99,31 @@ public class ServicesTests
         MatchCollection scheduled = Regex.Matches(output, @"\[notification\] (\d) scheduled in (\d+ s(, then every \d+ s)?): [^:]+: (.+)");
         Assert.Equal(new[] { "259200 s", "864000 s", "1468800 s", "2073600 s", "2678400 s", "5270400 s, then every 2592000 s" }, scheduled.Select(m => m.Groups[2].Value));
         Assert.All(scheduled, m => Assert.Contains(m.Groups[4].Value, DefaultSettings.NotificationMessages));
+    }
+
+    /// <summary>A server on this machine that answers each GET with body.</summary>
+    private static TcpListener Serve(string body)
+    {
+        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        Task.Run(() =>
+        {
+            while (true)
+            {
+                using TcpClient client = server.AcceptTcpClient();
+                using StreamReader request = new StreamReader(client.GetStream());
+                while (request.ReadLine() is string line && line.Length > 0)
+                {
+                }
+                client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body));
+            }
+        });
+        return server;
+    }
+
+    /// <summary>The --set value that points a DefaultSettings URL at the server.</summary>
+    private static string Setting(string name, TcpListener server, string path)
+    {
+        return name + "=http://127.0.0.1:" + ((IPEndPoint)server.LocalEndpoint).Port + path;
     }
 }
