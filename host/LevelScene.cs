@@ -192,8 +192,8 @@ public static partial class Scenes
             list.m_RedArea = Builder.Make<SpriteRenderer>("RedArea", list.m_Holder, area => area.gameObject.AddComponent<BoxCollider2D>());
             list.m_BlueArea = Builder.Make<SpriteRenderer>("BlueArea", list.m_Holder, area => area.gameObject.AddComponent<BoxCollider2D>());
             list.m_LobbyHolder = Builder.Node("LobbyHolder", list.gameObject, false);
-            list.m_addCPUPlayers = Builder.Make<Button>("addCPUPlayers", list.m_LobbyHolder);
-            list.m_removeCPUPlayers = Builder.Make<Button>("removeCPUPlayers", list.m_LobbyHolder);
+            // Nothing wires or shows the CPU player buttons, so the lobby holds none.
+            Builder.Leave(list, "m_addCPUPlayers", "m_removeCPUPlayers");
             list.m_PropPlayers = new GameStatsPlayerObjectProp[5];
             list.m_HunterPlayers = new GameStatsPlayerObjectHunter[5];
             for (int i = 0; i < 5; i++)

@@ -72,7 +72,8 @@ public static partial class Scenes
 
     private static void Menu()
     {
-        Common(settings => Builder.Leave(settings, "m_Light"));
+        // The menu exits by its back key, so its settings hold no quit button, and it has no level light.
+        Common(settings => Builder.Leave(settings, "m_Light", "m_QuitGameButton"));
         GameObject managers = Builder.Node("Managers");
         managers.AddComponent<DontDestroy>();
         foreach (Type type in new[] { typeof(Preferences), typeof(SystemHandeler), typeof(AdHandler), typeof(FacebookHandler), typeof(EveryplayHandler), typeof(NotificationHandler) })

@@ -1,6 +1,6 @@
 // Stand-in for the MoPub ads SDK (MoPubBase, MoPubAndroid, MoPubManager): an ad network that prints what the game asks of it.
-// Banners are created, shown and hidden (printed, never filled). An interstitial request is filled
-// k_LoadSeconds later; a shown one is closed by its viewer k_ViewSeconds later. As the SDK does, the
+// A created banner is filled k_LoadSeconds later, and banners are shown and hidden (printed). An
+// interstitial request is filled k_LoadSeconds later; a shown one is closed by its viewer k_ViewSeconds later. As the SDK does, the
 // manager object sends its events on a later frame, never inside the call that asked for them.
 using System;
 using System.Collections.Generic;
@@ -23,6 +23,7 @@ public class MoPubAndroid : MoPubBase
 {
     private const float k_LoadSeconds = 2f;
     private const float k_ViewSeconds = 2f;
+    private const float k_BannerHeight = 50f;
 
     private static readonly HashSet<string> s_Loaded = new HashSet<string>();
 
@@ -46,6 +47,7 @@ public class MoPubAndroid : MoPubBase
     public static void CreateBanner(string adUnitId, AdPosition position)
     {
         Engine.Output("[ads] banner created " + adUnitId + " at " + position);
+        MoPubManager.Later(k_LoadSeconds, "banner loaded " + adUnitId + " height " + k_BannerHeight, () => MoPubManager.AdLoaded(adUnitId, k_BannerHeight));
     }
 
     public static void ShowBanner(string adUnitId, bool shouldShow)
@@ -103,6 +105,7 @@ public static class MoPubManager
 #pragma warning restore 67
 
     internal static void SdkInitialized(string adUnitId) => OnSdkInitializedEvent?.Invoke(adUnitId);
+    internal static void AdLoaded(string adUnitId, float height) => OnAdLoadedEvent?.Invoke(adUnitId, height);
     internal static void InterstitialLoaded(string adUnitId) => OnInterstitialLoadedEvent?.Invoke(adUnitId);
     internal static void InterstitialShown(string adUnitId) => OnInterstitialShownEvent?.Invoke(adUnitId);
     internal static void InterstitialDismissed(string adUnitId) => OnInterstitialDismissedEvent?.Invoke(adUnitId);

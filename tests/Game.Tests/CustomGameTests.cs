@@ -17,7 +17,7 @@ public class CustomGameTests
         Assert.Contains("button: PrivateCheckBox showing CheckedSprite", shows[1]);
         Assert.Contains("text: Logging in to Facebook...", shows[2]);
         Assert.Contains("text: Creating room...", shows[3]);
-        Assert.Contains("[scene] LoadingScreen\n[scene] Smalltown", output);
+        Assert.Matches(@"\[scene\] LoadingScreen\n((?!\[scene\]).*\n)*\[scene\] Smalltown", output);
         Assert.Contains("room: " + Account + " ", shows[4]);
         Assert.Contains("private=True map=Smalltown", shows[4]);
         Assert.Contains("text: Alice  [HunterPlayer1/NameRenderer]", shows[4]);

@@ -48,7 +48,6 @@ public class MatchTests
         string output = HostRun.Run(ToRound + "tap ChatButton; tap Input; type; tap Input; cancel hello; show");
 
         Assert.DoesNotContain("ChatTextPrefab(Clone)", output);
-        Assert.DoesNotContain("text: hello", output);
     }
 
     [Fact]

@@ -49,6 +49,7 @@ public class MenuTests
         Assert.Contains("text: 9  [SFXSlider/ValueTextMesh]", output);
         Assert.Contains("MusicVolume 0.54", File.ReadAllText(prefs));
         Assert.Contains("SFXVolume 0.09", File.ReadAllText(prefs));
+        Assert.DoesNotContain("QuitGameButton", output);
         Assert.DoesNotContain("SliderBarButton", output.Substring(output.LastIndexOf("> show")));
     }
 

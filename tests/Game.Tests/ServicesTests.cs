@@ -80,11 +80,11 @@ public class ServicesTests
     {
         string output = Run("wait 4; tap StartButton; tap SummervilleLevelButton; wait 10; tap LobbyStartGameButton; tap GreenButton; wait 225");
 
-        string[] asked = Regex.Matches(output, @"^\[(scene|ads)\] (?!.*(created|requested|loaded)).*", RegexOptions.Multiline).Select(m => m.Value).ToArray();
+        string[] asked = Regex.Matches(output, @"^\[(scene|ads)\] (?!.*(created|requested|interstitial loaded)).*", RegexOptions.Multiline).Select(m => m.Value).ToArray();
         string banner = " YOUR_GOOGLE_BANNER_PHONE_ID", interstitial = " YOUR_GOOGLE_INTERSTITIAL_PHONE_ID";
         Assert.Equal(new[]
         {
-            "[scene] Menu", "[ads] banner hidden" + banner,
+            "[scene] Menu", "[ads] banner hidden" + banner, "[ads] banner loaded" + banner + " height 50", "[ads] banner hidden" + banner,
             "[scene] LoadingScreen", "[ads] interstitial shown" + interstitial, "[ads] interstitial dismissed" + interstitial,
             "[scene] Summerville", "[ads] banner shown" + banner, "[ads] banner hidden" + banner,
             "[ads] banner shown" + banner, "[ads] interstitial shown" + interstitial, "[ads] interstitial dismissed" + interstitial,
