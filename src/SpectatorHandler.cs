@@ -25,9 +25,8 @@ public class SpectatorHandler : Photon.MonoBehaviour, TouchAction {
 	}
 
 	public void SetEnabled (bool p_Enabled) {
-		// The list is only ever added to and never cleared, so enabling more than once adds
-		// duplicate players.
-		if (p_Enabled) m_Players.AddRange (FindObjectsOfType<Player> ());
+		// The list is taken afresh, so it holds this round's players only.
+		if (p_Enabled) m_Players = new List<Player> (FindObjectsOfType<Player> ());
 		// m_MyTeam decides which players can be watched. With Team.none, any living player
 		// qualifies.
 		m_MyTeam = PhotonCustomPropertiesHelper.GetPlayerTeam (PhotonNetwork.player);

@@ -99,6 +99,17 @@ public class EndRoundTests
     }
 
     [Fact]
+    public void SpectatingInTheNextRoundPicksOnlyItsPlayers()
+    {
+        // Dead as a prop in round 1, then as a hunter on its own landmine in round 2.
+        string output = HostRun.Run(HideByTheCrate + SelfDestruct + "wait 15; tap LobbyStartGameButton; wait 25; hold 720,480 1; wait 5; drag LeftJoystick 60 104 0.9; tap 640,200; show", null, "--set", AsProp);
+
+        string show = HostRun.Shows(output)[1];
+        Assert.Contains("text: <color=#00C0FF>Player</color> has committed suicide", show);
+        Assert.Contains("camera: follows greydolphin74", show);
+    }
+
+    [Fact]
     public void PropsWinWhenTheRoundTimerRunsOut()
     {
         string output = HostRun.Run(ToRound + "wait 197; show; wait 2; show; wait 2; show");
