@@ -27,6 +27,7 @@ public class PropHandler : Photon.MonoBehaviour {
 			m_Props = new List<Prop> ();
 		for (int i=0;i<m_Props.Count;i++) {
 			m_Props[i].ResetPosition();
+			m_Props[i].Hide(false);
 		}
 	}
 }

@@ -125,6 +125,17 @@ public class EndRoundTests
     }
 
     [Fact]
+    public void APropThePlayerIsDisguisedAsWhenTheTimeRunsOutIsShownAgainForTheNextRound()
+    {
+        string output = HostRun.Run(ToRound + "wait 4; drag LeftJoystick 24 118 0.2; wait 190; tap ActionButton; show; wait 18; show", null, "--set", AsProp);
+
+        string[] shows = HostRun.Shows(output);
+        Assert.Contains("at (-10.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Barrel\n", shows[1]);
+        Assert.Contains("gameState=GameRestart ", shows[2]);
+        Assert.Contains("prop: Barrel at (-10.0, 0.0, 6.0)", shows[2]);
+    }
+
+    [Fact]
     public void EndScreenListsEachActorsLifetimeStatsAndATapOnARowOpensItsKillsAndDeaths()
     {
         string output = HostRun.Run(ToEndScreen + "show; tap HunterPlayer1/WrapperButton; show");
