@@ -29,9 +29,9 @@ public class EndRoundTests
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("avatar: quickcat21 at (-5.6, 1.0, 0.2) prop", shows[1]);
-        Assert.Contains("avatar: greydolphin74 at (-4.2, 1.0, 2.4) prop", shows[1]);
+        Assert.Contains("avatar: yelloweagle74 at (-4.2, 1.0, 2.4) prop", shows[1]);
         Assert.Contains("avatar: quickcat21 at (28.1, 1.0, 3.4) prop", shows[2]);
-        Assert.Contains("avatar: greydolphin74 at (-6.6, 1.0, 36.2) prop", shows[2]);
+        Assert.Contains("avatar: yelloweagle74 at (-6.6, 1.0, 36.2) prop", shows[2]);
         Assert.Contains("avatar: PlayerSurvivor(Clone) at (2.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Barrel\n", shows[3]);
         Assert.Contains("avatar: PlayerSurvivor(Clone) at (-6.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Crate\n", shows[3]);
         Assert.DoesNotContain("prop: Barrel at (2.0, 0.0, 6.0)", shows[3]);
@@ -45,14 +45,14 @@ public class EndRoundTests
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=GameStarting ", shows[1]);
-        Assert.Contains("avatar: sneakycat10 at (-4.0, 1.0, -12.0) hunter", shows[1]);
+        Assert.Contains("avatar: dancingcat10 at (-4.0, 1.0, -12.0) hunter", shows[1]);
         Assert.Contains("gameState=Game ", shows[2]);
-        Assert.Contains("avatar: sneakycat10 at (-15.4, 1.0, -40.0) hunter", shows[2]);
-        Assert.Contains("avatar: sneakycat10 at (6.4, 1.0, 19.0) hunter\n  health 100, facing 64\n", shows[3]);
-        Assert.Contains("avatar: greydolphin74 at (32.6, 1.0, 31.9) prop\n  health 100,", shows[3]);
-        Assert.Contains("avatar: sneakycat10 at (30.0, 1.0, 30.6) hunter", shows[4]);
-        Assert.Contains("avatar: greydolphin74 at (32.6, 1.0, 31.9) prop\n  health 50,", shows[4]);
-        Assert.Contains("text: sneakycat10  [HunterPlayer2/NameRenderer]", shows[5]);
+        Assert.Contains("avatar: dancingcat10 at (-15.4, 1.0, -40.0) hunter", shows[2]);
+        Assert.Contains("avatar: dancingcat10 at (6.4, 1.0, 19.0) hunter\n  health 100, facing 64\n", shows[3]);
+        Assert.Contains("avatar: yelloweagle74 at (32.6, 1.0, 31.9) prop\n  health 100,", shows[3]);
+        Assert.Contains("avatar: dancingcat10 at (30.0, 1.0, 30.6) hunter", shows[4]);
+        Assert.Contains("avatar: yelloweagle74 at (32.6, 1.0, 31.9) prop\n  health 50,", shows[4]);
+        Assert.Contains("text: dancingcat10  [HunterPlayer2/NameRenderer]", shows[5]);
         Assert.Matches(@"text: [1-9]\d?%  \[HunterPlayer2/AccuracyRenderer\]", shows[5]);
     }
 
@@ -63,13 +63,13 @@ public class EndRoundTests
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=GameEnding ", shows[1]);
-        Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#00C0FF>greydolphin74</color>", shows[1]);
+        Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#00C0FF>yelloweagle74</color>", shows[1]);
         Assert.Equal(2, Regex.Matches(shows[1], @"\) hunter\n  health 100,").Count);
         Assert.Equal(2, Regex.Matches(shows[1], @"\) prop\n  health 0,").Count);
         Assert.Contains("gameState=GameEnd ", shows[2]);
         Assert.Empty(Avatars(shows[2]));
         Assert.Contains("text: Resuming in 9  [EndGameHolder/EndGameResumingText]", shows[2]);
-        Assert.Contains("text: <color=#93de29>Killed:</color> <color=#50f2fc>Player, greydolphin74</color>\\n<color=#f83b3b>Killed by:</color> <color=#50f2fc>Player</color>  [TextWrapper/Text]", shows[3]);
+        Assert.Contains("text: <color=#93de29>Killed:</color> <color=#50f2fc>Player, yelloweagle74</color>\\n<color=#f83b3b>Killed by:</color> <color=#50f2fc>Player</color>  [TextWrapper/Text]", shows[3]);
         Assert.DoesNotContain("[exception]", output);
     }
 
@@ -82,7 +82,7 @@ public class EndRoundTests
         Assert.Contains("gameState=Game ", shows[1]);
         Assert.Contains("camera: follows PlayerSurvivor(Clone)", shows[1]);
         Assert.Contains("camera: follows quickcat21", shows[2]);
-        Assert.Contains("camera: follows sneakycat10", shows[3]);
+        Assert.Contains("camera: follows dancingcat10", shows[3]);
         Assert.Contains("camera: follows quickcat21", shows[4]);
     }
 
@@ -94,8 +94,8 @@ public class EndRoundTests
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#FD3F13>quickcat21</color>", shows[1]);
-        Assert.Contains("camera: follows sneakycat10", shows[2]);
-        Assert.Contains("camera: follows sneakycat10", shows[3]);
+        Assert.Contains("camera: follows dancingcat10", shows[2]);
+        Assert.Contains("camera: follows dancingcat10", shows[3]);
     }
 
     [Fact]
@@ -106,7 +106,7 @@ public class EndRoundTests
 
         string show = HostRun.Shows(output)[1];
         Assert.Contains("text: <color=#00C0FF>Player</color> has committed suicide", show);
-        Assert.Contains("camera: follows greydolphin74", show);
+        Assert.Contains("camera: follows yelloweagle74", show);
     }
 
     [Fact]

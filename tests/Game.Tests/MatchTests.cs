@@ -82,9 +82,9 @@ public class MatchTests
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("text: Player  [HunterPlayer1/NameRenderer]\n", shows[1]);
-        Assert.Contains("text: sneakycat10  [HunterPlayer2/NameRenderer]", shows[1]);
+        Assert.Contains("text: dancingcat10  [HunterPlayer2/NameRenderer]", shows[1]);
         Assert.Contains("text: quickcat21  [PropPlayer1/NameRenderer]", shows[1]);
-        Assert.Contains("text: greydolphin74  [PropPlayer2/NameRenderer]", shows[1]);
+        Assert.Contains("text: yelloweagle74  [PropPlayer2/NameRenderer]", shows[1]);
         Assert.Contains("text: 100%  [HunterPlayer1/AccuracyRenderer]", shows[1]);
         Assert.DoesNotContain("PropPlayer3", shows[1]);
         Assert.DoesNotContain("addCPUPlayers", shows[1]);

@@ -55,10 +55,10 @@ public class RoundTests
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("health 100, facing 0, disguised as Crate", Avatar(shows[1], "(-6.0, 1.0, 6.0)"));
-        Assert.Contains("avatar: greydolphin74 at (-5.0, 1.0, 7.0) prop\n  health 50, facing 0\n", shows[2]);
+        Assert.Contains("avatar: yelloweagle74 at (-5.0, 1.0, 7.0) prop\n  health 50, facing 0\n", shows[2]);
         Assert.Contains("prop: Crate at (-6.0, 0.0, 6.0)", shows[2]);
         Assert.Contains("health 0, facing 0", Avatar(shows[3], "(-5.0, 1.0, 7.0)"));
-        Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#FD3F13>greydolphin74</color>" + Flash, shows[3]);
+        Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#FD3F13>yelloweagle74</color>" + Flash, shows[3]);
         Assert.Contains("text: 1  [HunterPlayer1/KillsRenderer]", shows[4]);
         Assert.Contains("text: 100%  [HunterPlayer1/AccuracyRenderer]", shows[4]);
     }
@@ -76,7 +76,7 @@ public class RoundTests
         Assert.DoesNotContain("landmine: ", shows[2]);
         Assert.Contains("health 0, facing 0", Avatar(shows[2], "(-8.1, 0.9, -0.7)"));
         Assert.Contains("text: <color=#00C0FF>Player</color> has committed suicide" + Flash, shows[2]);
-        Assert.Contains("avatar: greydolphin74 at (-4.0, 1.0, 6.6) prop\n  health 55,", shows[2]);
+        Assert.Contains("avatar: yelloweagle74 at (-4.0, 1.0, 6.6) prop\n  health 55,", shows[2]);
         Assert.Contains("avatar: quickcat21 at (3.1, 1.0, 5.9) prop\n  health 88,", shows[2]);
     }
 
@@ -106,8 +106,8 @@ public class RoundTests
         string output = HostRun.Run(ToHunt + "drag RightJoystick 59 81 1; hold ActionButton 0.3; show; hold ActionButton 0.3; wait 1; tap StatsButton; show");
 
         string[] shows = HostRun.Shows(output);
-        Assert.Contains("avatar: greydolphin74 at (-5.0, 1.0, 7.0) prop\n  health 67, facing 0\n", shows[1]);
-        Assert.Contains("avatar: greydolphin74 at (-5.0, 1.0, 7.0) prop\n  health 67, facing 0\n", shows[2]);
+        Assert.Contains("avatar: yelloweagle74 at (-5.0, 1.0, 7.0) prop\n  health 67, facing 0\n", shows[1]);
+        Assert.Contains("avatar: yelloweagle74 at (-5.0, 1.0, 7.0) prop\n  health 67, facing 0\n", shows[2]);
         Assert.Contains("text: 50%  [HunterPlayer1/AccuracyRenderer]", shows[2]);
     }
 

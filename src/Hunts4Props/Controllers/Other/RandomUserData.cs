@@ -89,22 +89,19 @@ namespace Hunts4Props.Controllers.Other
             
             if (_loopCheck[0] == true)
             {
-                // Truncating a Lerp over Count - 1 makes the last entry come up only when
-                // Random.value is exactly 1; with 10 entries, indexes 0 to 8 cover almost every
-                // result.
-                int _randomIndex = (int) Mathf.Lerp(0, _namePoolA.Count - 1, Random.value);
+                int _randomIndex = Random.Range(0, _namePoolA.Count);
                 _finalString += _namePoolA[_randomIndex];
             }
 
             if (_loopCheck[1] == true)
             {
-                int _randomIndex = (int) Mathf.Lerp(0, _namePoolB.Count - 1, Random.value);
+                int _randomIndex = Random.Range(0, _namePoolB.Count);
                 _finalString += _namePoolB[_randomIndex];
             }
             
             if (_loopCheck[2] == true)
             {
-                int _randomIndex = (int) Mathf.Lerp(0, _namePoolC.Count - 1, Random.value);
+                int _randomIndex = Random.Range(0, _namePoolC.Count);
                 _finalString += _namePoolC[_randomIndex];
             }
 
@@ -112,21 +109,18 @@ namespace Hunts4Props.Controllers.Other
             // digits.
             if (string.IsNullOrEmpty(_finalString))
             {
-                int _randomIndex = (int) Mathf.Lerp(0, _namePoolC.Count - 1, Random.value);
+                int _randomIndex = Random.Range(0, _namePoolC.Count);
                 _finalString += _namePoolC[_randomIndex];
             }
 
-            // Appends a number from 0 to 98, or 99 only when Random.value is exactly 1, so
-            // "sneakyfox42" is a typical result.
-            _finalString += ((int) (Random.value * 99)) + string.Empty;
+            // Appends a number from 0 to 99, so "sneakyfox42" is a typical result.
+            _finalString += Random.Range(0, 100) + string.Empty;
             return _finalString;
         }
         
         public static string GetRandomFlag()
         {
-            // The flag index is truncated the same way as the name indexes, so the last loaded
-            // sprite is almost never picked.
-            int _randomIndex = (int) Mathf.Lerp(0, _flagPool.Count - 1, Random.value);
+            int _randomIndex = Random.Range(0, _flagPool.Count);
             string _name = _flagPool[_randomIndex].name;
             Debug.Log("Random FLAG IS: " + _name);
             
