@@ -159,19 +159,18 @@ public class SoundHandler : MonoBehaviour
 
     public void PlayPropFootstepSound(AudioSource p_Source, float p_Volume)
     {
-        // Random.Range with integer bounds excludes the maximum, so the last clip in each array is
-        // never played; a single-clip array still works because it always returns 0.
-        p_Source.PlayOneShot(m_PropFootstep[Random.Range(0, m_PropFootstep.Length - 1)], p_Volume * Preferences.Instance.SFXVolume);
+        // Random.Range with integer bounds excludes the maximum, so the length covers every clip.
+        p_Source.PlayOneShot(m_PropFootstep[Random.Range(0, m_PropFootstep.Length)], p_Volume * Preferences.Instance.SFXVolume);
     }
 
     public void PlayHunterFootstepSound(AudioSource p_Source, float p_Volume)
     {
-        p_Source.PlayOneShot(m_HunterFootstep[Random.Range(0, m_HunterFootstep.Length - 1)], p_Volume * Preferences.Instance.SFXVolume);
+        p_Source.PlayOneShot(m_HunterFootstep[Random.Range(0, m_HunterFootstep.Length)], p_Volume * Preferences.Instance.SFXVolume);
     }
 
     public void PlayHunterPropFire(AudioSource p_Source)
     {
-        p_Source.PlayOneShot(m_HunterFire[Random.Range(0, m_HunterFire.Length - 1)], Preferences.Instance.SFXVolume);
+        p_Source.PlayOneShot(m_HunterFire[Random.Range(0, m_HunterFire.Length)], Preferences.Instance.SFXVolume);
     }
 
     public void PlayExplosion(AudioSource p_Source)

@@ -41,17 +41,17 @@ public class EndRoundTests
     [Fact]
     public void CpuHunterWaitsThenPatrolsChasesAPropItSeesAndShootsIt()
     {
-        string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 28; show; wait 1.5; show; wait 1; tap StatsButton; show");
+        string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 9; show; wait 1; show; wait 1; tap StatsButton; show");
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=GameStarting ", shows[1]);
         Assert.Contains("avatar: dancingcat10 at (-4.0, 1.0, -12.0) hunter", shows[1]);
         Assert.Contains("gameState=Game ", shows[2]);
-        Assert.Contains("avatar: dancingcat10 at (-15.4, 1.0, -40.0) hunter", shows[2]);
-        Assert.Contains("avatar: dancingcat10 at (6.4, 1.0, 19.0) hunter\n  health 100, facing 64\n", shows[3]);
-        Assert.Contains("avatar: yelloweagle74 at (32.6, 1.0, 31.9) prop\n  health 100,", shows[3]);
-        Assert.Contains("avatar: dancingcat10 at (30.0, 1.0, 30.6) hunter", shows[4]);
-        Assert.Contains("avatar: yelloweagle74 at (32.6, 1.0, 31.9) prop\n  health 50,", shows[4]);
+        Assert.Contains("avatar: dancingcat10 at (-22.0, 1.0, -37.5) hunter", shows[2]);
+        Assert.Contains("avatar: dancingcat10 at (-15.7, 1.0, -0.3) hunter\n  health 100, facing 156\n", shows[3]);
+        Assert.Contains("avatar: quickcat21 at (-2.0, 1.0, -4.9) prop\n  health 100,", shows[3]);
+        Assert.Contains("avatar: dancingcat10 at (-8.6, 1.0, -16.3) hunter", shows[4]);
+        Assert.Contains("avatar: quickcat21 at (-9.0, 1.0, -21.5) prop\n  health 50,", shows[4]);
         Assert.Contains("text: dancingcat10  [HunterPlayer2/NameRenderer]", shows[5]);
         Assert.Matches(@"text: [1-9]\d?%  \[HunterPlayer2/AccuracyRenderer\]", shows[5]);
     }
@@ -90,7 +90,7 @@ public class EndRoundTests
     public void SpectatingSkipsDeadHunters()
     {
         // A CPU hunter stands on the player, who blows up with it.
-        string output = HostRun.Run(ToRound + "wait 29; " + SelfDestruct + "show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
+        string output = HostRun.Run(ToRound + "wait 47; " + SelfDestruct + "show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#FD3F13>quickcat21</color>", shows[1]);
@@ -127,7 +127,8 @@ public class EndRoundTests
     [Fact]
     public void APropThePlayerIsDisguisedAsWhenTheTimeRunsOutIsShownAgainForTheNextRound()
     {
-        string output = HostRun.Run(ToRound + "wait 4; drag LeftJoystick 24 118 0.2; wait 190; tap ActionButton; show; wait 18; show", null, "--set", AsProp);
+        // A one-minute round, which the player outlives to take the Barrel's shape at its end.
+        string output = HostRun.Run(ToRound + "wait 4; drag LeftJoystick 24 118 0.2; wait 70; tap ActionButton; show; wait 16; show", null, "--set", AsProp, "--set", "DefaultDuration=1");
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("at (-10.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Barrel\n", shows[1]);

@@ -76,8 +76,8 @@ public class RoundTests
         Assert.DoesNotContain("landmine: ", shows[2]);
         Assert.Contains("health 0, facing 0", Avatar(shows[2], "(-8.1, 0.9, -0.7)"));
         Assert.Contains("text: <color=#00C0FF>Player</color> has committed suicide" + Flash, shows[2]);
-        Assert.Contains("avatar: yelloweagle74 at (-4.0, 1.0, 6.6) prop\n  health 55,", shows[2]);
-        Assert.Contains("avatar: quickcat21 at (3.1, 1.0, 5.9) prop\n  health 88,", shows[2]);
+        Assert.Contains("avatar: yelloweagle74 at (-5.1, 1.0, 7.5) prop\n  health 55,", shows[2]);
+        Assert.Contains("avatar: quickcat21 at (2.4, 1.0, 7.9) prop\n  health 88,", shows[2]);
     }
 
     [Fact]

@@ -143,7 +143,7 @@ namespace Hunts4Props.Controllers.AI
                     }
                     break;
                 case HunterStates.Attack:
-                    // With nothing visible, Attack keeps the last destination.
+                    // With nothing visible, the hunter goes back to patrolling.
                     if (_aiView.VisibleTargets.Count > 0)
                     {
                         PlayerSurvivor openSurvivor = ClosestPlayerSurvivor(_aiView.VisibleTargets.Keys.ToList());
@@ -153,11 +153,15 @@ namespace Hunts4Props.Controllers.AI
                             _agent.SetDestination(openSurvivor.transform.position);
                         }
                     }
+                    else
+                    {
+                        _currentState = HunterStates.Patrol;
+                    }
                     break;
             }
 
             // The state is decided after movement, so a state change steers the hunter from the
-            // next frame. With no visible targets the state stays as it is.
+            // next frame.
             if (_aiView.VisibleTargets.Count > 0)
             {
                 bool hasSurvivorsOpened = false;
