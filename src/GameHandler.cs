@@ -144,7 +144,7 @@ public class GameHandler : Photon.MonoBehaviour
             Connector.Instance.Disconnect("The room has closed");
         }
         // Making sure that the current client is not the one too many
-        if (PhotonNetwork.room.playerCount >= PhotonNetwork.room.maxPlayers)
+        if (PhotonNetwork.room.playerCount > PhotonNetwork.room.maxPlayers)
         {
             Connector.Instance.Disconnect("The room is full");
         }
