@@ -175,7 +175,7 @@ public class ChatUIHandler : MonoBehaviour, TouchAction {
 
         SmartTextMesh p_ChatSMTXT = p_MessageTextMesh.GetComponent<SmartTextMesh>();
         p_ChatSMTXT.UnwrappedText = p_MessageTextMesh.text;
-        // Wrapping width is half the message area's width, because bounds extents hold half-sizes.
+        // MaxWidth is the message area's half-width; SmartTextMesh compares it with the text's.
         p_ChatSMTXT.MaxWidth = m_MessageContentButton.GetComponent<Renderer>().bounds.extents.x;
         p_ChatSMTXT.FormatText();
 

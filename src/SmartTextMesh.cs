@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Breaks UnwrappedText into lines on its TextMesh so that no line is wider than MaxWidth, as
-/// measured by the renderer's bounds.
+/// Breaks UnwrappedText into lines on its TextMesh so that no line's half-width exceeds MaxWidth,
+/// as measured by the renderer's bounds extents.
 /// </summary>
 public class SmartTextMesh : MonoBehaviour
 {
@@ -19,7 +19,7 @@ public class SmartTextMesh : MonoBehaviour
         {
             string candidate = line.Length == 0 ? word : line + " " + word;
             textMesh.text = candidate;
-            if (line.Length > 0 && textRenderer.bounds.size.x > MaxWidth)
+            if (line.Length > 0 && textRenderer.bounds.extents.x > MaxWidth)
             {
                 wrapped += line + "\n";
                 line = word;

@@ -38,7 +38,7 @@ public class TextWrapper : MonoBehaviour
             if(p_BreakLines)
             {
                 // Line breaking needs a SmartTextMesh and a BoxCollider2D on the TextMesh object.
-                // The collider's half-width caps the line width.
+                // The collider's half-width caps the line's half-width.
                 SmartTextMesh smart = m_TextAlt.GetComponent<SmartTextMesh>();
                 smart.UnwrappedText = m_TextAlt.text;
                 smart.MaxWidth = m_TextAlt.GetComponent<BoxCollider2D>().bounds.extents.x * Scale.RATIO;

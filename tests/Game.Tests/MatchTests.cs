@@ -30,7 +30,7 @@ public class MatchTests
 
         Assert.Contains("Player:</color> one" + Sent, output);
         Assert.DoesNotContain("Player:</color> two", output);
-        Assert.Contains("text: Please wait a while before\\nsending your next message" + Sent, output);
+        Assert.Contains("text: Please wait a while before sending your next message" + Sent, output);
         Assert.Contains("Player:</color> three" + Sent, output);
     }
 
@@ -39,7 +39,7 @@ public class MatchTests
     {
         string output = HostRun.Run(ToRound + "tap ChatButton; tap Input; type <b>x</b> or <color=red>y</color>; show");
 
-        Assert.Contains("Player:</color> <i>illegal expression</i> or\\n<i>illegal expression</i>" + Sent, output);
+        Assert.Contains("Player:</color> <i>illegal expression</i> or <i>illegal expression</i>" + Sent, output);
     }
 
     [Fact]
