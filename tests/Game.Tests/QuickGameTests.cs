@@ -29,6 +29,15 @@ public class QuickGameTests
     }
 
     [Fact]
+    public void PlayerWhoFillsTheRoomStaysAndTheFullRoomStartsByItself()
+    {
+        string output = HostRun.Run(ToLobby + "wait 8; show", null, "--set", "DefaultPlayerAmount=1");
+
+        Assert.Matches(@"room: \S+ 1/1 closed .*gameState=GameStarting ", output);
+        Assert.DoesNotContain("The room is full", output);
+    }
+
+    [Fact]
     public void CpuPlayersFillTheLobbyInBalancedTeams()
     {
         string output = HostRun.Run(ToLobby + "wait 30; show");
