@@ -100,7 +100,7 @@ namespace Facebook.Unity
             get { return AccessToken.CurrentAccessToken != null; }
         }
 
-        // Gives the local account a friend (the host's --friend); its picture lies on a server this machine can't reach.
+        // Gives the local account a friend (the host's --friend); its picture lies on a closed port of this machine, which no request reaches.
         public static void AddFriend(string id, string firstName, string lastName)
         {
             s_Friends.Add(new Dictionary<string, object>
@@ -109,7 +109,7 @@ namespace Facebook.Unity
                 { "first_name", firstName },
                 { "last_name", lastName },
                 { "name", firstName + " " + lastName },
-                { "picture", new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", "https://graph.facebook.com/" + id + "/picture" } } } } }
+                { "picture", new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", "http://127.0.0.1:1/" + id + "/picture" } } } } }
             });
         }
 
