@@ -130,9 +130,16 @@ public class EveryplayHandler : MonoBehaviour
     private void FaceCamRecordingPermission(bool granted)
     {
         m_CamPermissionGranted = granted;
-        // Re-enters ToggleFaceCamera with the answer, so a grant starts the session the user asked
-        // for.
-        ToggleFaceCamera();
+        // Re-enters ToggleFaceCamera on a grant, so it starts the session the user asked for; a
+        // denial leaves the button inactive instead of asking again.
+        if (granted)
+        {
+            ToggleFaceCamera();
+        }
+        else
+        {
+            EveryplayMenuHandler.Instance.SetFaceCameraButtonInactive();
+        }
     }
 
     private void FaceCamSessionStarted()
@@ -211,8 +218,6 @@ public class EveryplayHandler : MonoBehaviour
                 EveryplayOverlayHandler.Instance.SetState(EveryplayOverlayHandler.State.Recording);
             }
         }
-
-        Everyplay.StartRecording();
     }
 
     public void PauseRecording()
@@ -252,7 +257,7 @@ public class EveryplayHandler : MonoBehaviour
         if (m_PermissionState == PermissionState.Granted)
         {
             // A finished recording plays at once; one still running first asks for confirmation
-            // and plays only on OK.
+            // and on OK is stopped, then played.
             if (m_IsRecordingFinished)
             {
                 Everyplay.PlayLastRecording();
@@ -261,6 +266,7 @@ public class EveryplayHandler : MonoBehaviour
             {
                 AskStopRecording(() =>
                 {
+                    StopRecording();
                     Everyplay.PlayLastRecording();
                 });                
             }
@@ -279,6 +285,7 @@ public class EveryplayHandler : MonoBehaviour
             {
                 AskStopRecording(() =>
                 {
+                    StopRecording();
                     Everyplay.ShowSharingModal();
                 });
             }
