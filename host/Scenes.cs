@@ -107,8 +107,8 @@ public static partial class Scenes
         {
             ui.m_FriendObjectsHolder = Builder.Node("FriendObjectsHolder", rooms).transform;
             ui.m_FirstFriend = Builder.Make<CustomGameJoinFacebookFriend>("FirstFriend", rooms);
-            ui.m_FriendObjectPrefab = Builder.Make<CustomGameJoinFacebookFriend>("FriendObjectPrefab", ui.gameObject, row => row.gameObject.AddComponent<GUIPositioner2>());
-            ui.m_FriendObjectPrefab.gameObject.SetActive(false);
+            // The row prefab is active, as an asset is, under a hidden holder, so its clones show.
+            ui.m_FriendObjectPrefab = Builder.Make<CustomGameJoinFacebookFriend>("FriendObjectPrefab", Builder.Node("Prefabs", ui.gameObject, false), row => row.gameObject.AddComponent<GUIPositioner2>());
         });
         Builder.Make<FeedbackHandler>("FeedbackHandler", null, feedback =>
         {

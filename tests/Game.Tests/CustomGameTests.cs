@@ -43,12 +43,13 @@ public class CustomGameTests
     [Fact]
     public void JoinListsTheOpenRoomsOfFriendsOnly()
     {
-        string[] shows = HostRun.Shows(HostRun.Run("wait 1; tap CustomGameButton; tap JoinButton; wait 0.6; show; wait 1; show; tap CustomGameJoinHandler/Holder/CloseButton; show", null, "--friend", "1001:Bob:Smith", "--friend", "1002:Carol:Jones", "--room", "1001", "--room", "2002"));
+        string[] shows = HostRun.Shows(HostRun.Run("wait 1; tap CustomGameButton; tap JoinButton; wait 0.6; show; wait 1; show; tap CustomGameJoinHandler/Holder/CloseButton; show", null, "--friend", "1001:Bob:Smith", "--friend", "1002:Carol:Jones", "--friend", "1003:Dan:Brown", "--room", "1001", "--room", "2002", "--room", "1003"));
         string empty = HostRun.Run("wait 1; tap CustomGameButton; tap JoinButton; wait 2; show", null, "--friend", "1001:Bob:Smith", "--room", "2002");
 
         Assert.Contains("text: Retrieving friend list", shows[1]);
         Assert.Contains("text: Bob  [FirstFriend/NameTextRenderer]", shows[2]);
         Assert.Contains("text: <color=green>[OPEN]</color> 1/10 players  [FirstFriend/StatusTextRenderer]", shows[2]);
+        Assert.Contains("text: Dan  [FriendObjectPrefab(Clone)/NameTextRenderer]", shows[2]);
         Assert.DoesNotContain("Carol", shows[2]);
         Assert.DoesNotContain("notice: Empty", shows[2]);
         Assert.DoesNotContain("Bob", shows[3]);
