@@ -172,9 +172,13 @@ public class FacebookHandler : MonoBehaviour {
                 WWW www = new WWW(entry.Value.ProfilePictureID);
                 yield return www;
 
-                // Always cuts a 50x50 region from the downloaded texture at 50 pixels per unit.
-                Sprite img = Sprite.Create(www.texture, new Rect(0, 0, 50, 50), new Vector2(0.5f, 0.5f), 50);
-                entry.Value.ProfilePictureSprite = img;
+                // A failed download keeps the friend without a picture and goes on with the next.
+                if (www.error == null) {
+                    // Always cuts a 50x50 region from the downloaded texture at 50 pixels per unit.
+                    Sprite img = Sprite.Create(www.texture, new Rect(0, 0, 50, 50), new Vector2(0.5f, 0.5f), 50);
+                    entry.Value.ProfilePictureSprite = img;
+                }
+                www.Dispose();
             }
         }
     }
@@ -252,8 +256,8 @@ public class FacebookHandler : MonoBehaviour {
         // If there was an ID, go online. If not, remain offline
         if(allRequestIDsList.Count > 0) {
             Login(delegate () {
-                // Only the last request ID is fetched; the earlier ones are passed to
-                // DeleteRequests.
+                // Only the last request ID is fetched; then all of them, that one too, are
+                // deleted.
                 FB.API("/" + allRequestIDsList[allRequestIDsList.Count - 1], HttpMethod.GET,
                     delegate (IGraphResult res) {
                         InviteRequestRetrieved(res);
@@ -265,6 +269,9 @@ public class FacebookHandler : MonoBehaviour {
     }
 
     private void InviteRequestRetrieved(IGraphResult p_Res) {
+        if(p_Res.Error != null) {
+            return;
+        }
         // Parse json data
         JSONNode info = JSON.Parse(p_Res.RawResult);
         // The data field is itself a JSON string and needs a second parse.
@@ -294,7 +301,7 @@ public class FacebookHandler : MonoBehaviour {
 
     private void DeleteRequests(List<string> p_Requests) {
         // Delete the requests
-        for(int i = 0; i < p_Requests.Count - 1; i++) {
+        for(int i = 0; i < p_Requests.Count; i++) {
             FB.API("/" + p_Requests[i], HttpMethod.DELETE);
         }
     }

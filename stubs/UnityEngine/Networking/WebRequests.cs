@@ -50,7 +50,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private readonly HttpFetch m_Fetch;
 
@@ -66,6 +66,11 @@ namespace UnityEngine
         }
 
         public string error => m_Fetch.Finish().Error;
+
+        // This stand-in holds nothing native, so there is nothing to release.
+        public void Dispose()
+        {
+        }
 
         public string text => m_Fetch.Finish().Text;
 
