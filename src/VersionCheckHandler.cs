@@ -70,6 +70,7 @@ public class VersionCheckHandler : MonoBehaviour
         {
             p_Callback((string) jsn["version"]);
         }
+        p_Request.Dispose();
     }
 
     private bool ValidateDelay()

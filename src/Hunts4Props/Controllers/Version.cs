@@ -20,9 +20,8 @@ namespace Hunts4Props.Controllers
                 {
                     throw new Exception("Version can not be null");
                 }
-                // The pattern is not anchored, so any string holding one digit passes, such as
-                // "v1-beta".
-                if (!Regex.IsMatch(p_Version, @"[0-9]+(\.[0-9]+)*"))
+                // The whole string must be dotted numbers, so "v1-beta" is refused.
+                if (!Regex.IsMatch(p_Version, @"^[0-9]+(\.[0-9]+)*$"))
                 {
                     throw new Exception("Invalif version format");
                 }
