@@ -147,10 +147,10 @@ public class TouchHandler : MonoBehaviour
 		}
 
         //BACK BUTTON
-        if (Input.GetKey(KeyCode.Escape) && backButtonDelegate != null)
+        if (Input.GetKeyDown(KeyCode.Escape) && backButtonDelegate != null)
         {
-            // GetKey is true on every frame the key is held, so the delegate runs repeatedly while
-            // Escape stays down.
+            // GetKeyDown is true only on the frame the key goes down, so holding Escape runs the
+            // delegate once.
             backButtonDelegate();
         }
 	}
