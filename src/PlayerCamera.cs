@@ -68,9 +68,9 @@ public class PlayerCamera : MonoBehaviour
         if (m_LerpTime < 0)
         {
             l_Cam.transform.position = cameraIdealPos;
-            // The look direction is taken from this component's transform, not from the camera's,
-            // so the two must stay close for the aim to be right.
-            l_Cam.transform.rotation = Quaternion.LookRotation(focusPos - transform.position);
+            // The look direction is taken from the camera's new position, as the blend below takes
+            // it from the ideal position.
+            l_Cam.transform.rotation = Quaternion.LookRotation(focusPos - l_Cam.transform.position);
             l_Cam.transform.RotateAround(targetPos, Vector3.up, m_RotationOffset);
         }
         else
@@ -192,9 +192,9 @@ public class PlayerCamera : MonoBehaviour
             if (l_MeshRen == null)
             {
                 // Colliders on child objects without their own renderer are faded through the
-                // parent's renderer. If the parent is missing, this throws.
+                // parent's renderer; a root collider without one has nothing to fade.
                 newHit = l_Obj[i].transform.parent;
-                l_MeshRen = newHit.GetComponent<Renderer>();
+                l_MeshRen = newHit != null ? newHit.GetComponent<Renderer>() : null;
             }
 
             // The first stored material set per object is the original one; the key check stops an
