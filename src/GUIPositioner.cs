@@ -71,7 +71,7 @@ public class GUIPositioner : MonoBehaviour
         {
             positioner = m_Parent.GetComponent<GUIPositioner>();
             // The parent reports its new position through this delegate, so children follow it;
-            // the subscription is never removed.
+            // SetParent moves the subscription to a new parent.
             if (positioner != null)
                 positioner.positionUpdatedDelegate += UpdatePosition;
         }
@@ -285,13 +285,22 @@ public class GUIPositioner : MonoBehaviour
     //UPDATE RESPECTIVE VAR
     public void SetParent(BoxCollider2D p_Parent)
     {
+        // The old parent's updates no longer move this element; the new parent's do, as in Start.
+        if (m_Parent != null && m_Parent.GetComponent<GUIPositioner>() != null)
+            m_Parent.GetComponent<GUIPositioner>().positionUpdatedDelegate -= UpdatePosition;
         m_Parent = p_Parent;
+        if (m_Parent != null && m_Parent.GetComponent<GUIPositioner>() != null)
+            m_Parent.GetComponent<GUIPositioner>().positionUpdatedDelegate += UpdatePosition;
         UpdatePosition();
     }
 
     public void SetParent(Renderer p_Parent)
     {
+        if (m_ParentRenderer != null && m_ParentRenderer.GetComponent<GUIPositioner>() != null)
+            m_ParentRenderer.GetComponent<GUIPositioner>().positionUpdatedDelegate -= UpdatePosition;
         m_ParentRenderer = p_Parent;
+        if (m_ParentRenderer != null && m_ParentRenderer.GetComponent<GUIPositioner>() != null)
+            m_ParentRenderer.GetComponent<GUIPositioner>().positionUpdatedDelegate += UpdatePosition;
         UpdatePosition();
     }
 

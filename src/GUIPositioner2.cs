@@ -39,7 +39,7 @@ public class GUIPositioner2 : MonoBehaviour
                     UpdatePosition();
                 }
 
-                parentGUIPositioner2.positionUpdatedDelegate += () => { UpdatePosition(); };
+                parentGUIPositioner2.positionUpdatedDelegate += UpdatePosition;
             }
 
             var parentFillScreen = m_Parent.GetComponent<FillScreen>();
@@ -59,6 +59,17 @@ public class GUIPositioner2 : MonoBehaviour
     void OnEnable()
     {
         UpdatePosition();
+    }
+
+    /// <summary>
+    /// A destroyed child is taken off its parent's updates, so the parent no longer calls it.
+    /// </summary>
+    void OnDestroy()
+    {
+        if (m_Parent != null && m_Parent.GetComponent<GUIPositioner2>() != null)
+        {
+            m_Parent.GetComponent<GUIPositioner2>().positionUpdatedDelegate -= UpdatePosition;
+        }
     }
 
     void Update()
@@ -138,7 +149,7 @@ public class GUIPositioner2 : MonoBehaviour
 
         m_Initialized = true;
 
-        // Children that subscribed in Awake reposition here, in chain.
+        // Children that subscribed in Awake or SetParent reposition here, in chain.
         if (positionUpdatedDelegate != null)
         {
             positionUpdatedDelegate();
@@ -152,6 +163,11 @@ public class GUIPositioner2 : MonoBehaviour
 
     public void Reset(bool p_UpdatePos = true)
     {
+        if (m_Parent != null && m_Parent.GetComponent<GUIPositioner2>() != null)
+        {
+            m_Parent.GetComponent<GUIPositioner2>().positionUpdatedDelegate -= UpdatePosition;
+        }
+
         m_Parent = null;
         m_PositionPercent = Vector2.zero;
         m_Anchor = Vector2.zero;
@@ -166,7 +182,18 @@ public class GUIPositioner2 : MonoBehaviour
 
     public void SetParent(GameObject p_Parent, bool p_UpdatePos = true)
     {
+        // The old parent's updates no longer move this object; the new parent's do, as in Awake.
+        if (m_Parent != null && m_Parent.GetComponent<GUIPositioner2>() != null)
+        {
+            m_Parent.GetComponent<GUIPositioner2>().positionUpdatedDelegate -= UpdatePosition;
+        }
+
         m_Parent = p_Parent;
+
+        if (m_Parent != null && m_Parent.GetComponent<GUIPositioner2>() != null)
+        {
+            m_Parent.GetComponent<GUIPositioner2>().positionUpdatedDelegate += UpdatePosition;
+        }
 
         if (p_UpdatePos)
         {
