@@ -188,9 +188,9 @@ public class ChatFlashHandler : MonoBehaviour {
     }
 
     public float GetWrapperTop() {
-        // Subtracting the holder's local Y keeps the top fixed on screen after CheckOverflow
-        // shifts the holder.
-        return m_ScreenWrapper.transform.position.y - 100f - m_MessagesHolder.transform.localPosition.y + m_ScreenWrapper.bounds.extents.y / Scale.RATIO;
+        // In the holder's own space: subtracting the holder's world Y keeps the top fixed on
+        // screen after CheckOverflow shifts the holder.
+        return m_ScreenWrapper.transform.position.y - m_MessagesHolder.transform.position.y + m_ScreenWrapper.bounds.extents.y / Scale.RATIO;
     }
 
     public float GetTextStartPositionY(TextWrapper p_Text) {

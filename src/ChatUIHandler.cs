@@ -240,9 +240,8 @@ public class ChatUIHandler : MonoBehaviour, TouchAction {
 
     public void ScrollToBottom() {
         if(CanShowScrollbar()) {
-            // Takes the world position but assigns it as a local position, with only y replaced by
-            // the bottom limit.
-            Vector3 p_StartPosition = m_MessagesContent.position;
+            // Keeps the local position, with only y replaced by the bottom limit.
+            Vector3 p_StartPosition = m_MessagesContent.localPosition;
             p_StartPosition.y = GetMessageContentBounds().y;
             m_MessagesContent.localPosition = p_StartPosition;
         }
