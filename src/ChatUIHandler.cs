@@ -81,6 +81,12 @@ public class ChatUIHandler : MonoBehaviour, TouchAction {
     /// </summary>
     public virtual void SetEnabled(bool p_State) {
         if(m_WindowState == WindowState.Full) {
+            // The first message is placed against the visible area when the window activates, so
+            // the list starts from the top and ScrollToBottom below scrolls it again.
+            if(p_State) {
+                m_MessagesContent.localPosition = m_MsgContentStartPos;
+            }
+
             m_WindowContent.SetActive(p_State);
             m_InputPC.SetEnabled(p_State);
 
