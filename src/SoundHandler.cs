@@ -37,7 +37,7 @@ public class SoundHandler : MonoBehaviour
     private AudioListener m_AudioListener;
     private MusicFadeState m_MusicFadeState;
     private float m_MusicVolume;
-    private float m_MusicOffsetVolume;
+    private float m_MusicOffsetVolume = 1.0f;
 
     // Properties
 
@@ -106,9 +106,15 @@ public class SoundHandler : MonoBehaviour
 
     public void PlayMenuMusic(bool p_Fade = false)
     {
-        // Does nothing while music is already playing, so a fade in is not restarted.
+        // Does nothing while music is already playing, so a fade in is not restarted; a fade out
+        // turns back into a fade in, so the music the caller asks for is not stopped.
         if (m_MusicAudioSource.isPlaying == true)
         {
+            if (m_MusicFadeState == MusicFadeState.Out)
+            {
+                m_MusicFadeState = MusicFadeState.In;
+            }
+
             return;
         }
 
