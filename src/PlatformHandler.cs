@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Hides the PC-only objects and shows the mobile-only ones when the scene starts; null entries in
-/// either array are skipped.
+/// On a phone, hides the PC-only objects and shows the mobile-only ones when the scene starts; null
+/// entries in either array are skipped.
 /// </summary>
 public class PlatformHandler : MonoBehaviour
 {
@@ -12,9 +12,12 @@ public class PlatformHandler : MonoBehaviour
 
     private void Start()
     {
-        // Disabling runs before enabling, so an object listed in both arrays ends up active.
-        DisableGameObjects(m_PCGameObjects);
-        EnableGameObjects(m_MobileGameObjects);
+        if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.Android)
+        {
+            // Disabling runs before enabling, so an object listed in both arrays ends up active.
+            DisableGameObjects(m_PCGameObjects);
+            EnableGameObjects(m_MobileGameObjects);
+        }
     }
 
     private void DisableGameObjects(GameObject[] p_Objects)
