@@ -59,9 +59,10 @@ public class GameLobbyPlayerObject : MonoBehaviour {
         }
         else
         {
-            // The stored code is left as is, so if the same code returns the flag is not reloaded
-            // and the unknown flag stays.
+            // The stored code is cleared, so if the same code returns its flag is reloaded over the
+            // unknown one.
             m_FlagSprite.sprite = ResourceHandler.Instance.GetUnknownFlagSprite();
+            m_CountryCode = null;
         }
 
         if (customProperties.ContainsKey("ping"))

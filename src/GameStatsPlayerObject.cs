@@ -211,9 +211,10 @@ public class GameStatsPlayerObject : MonoBehaviour
         }
         else
         {
-            // Unlike the other flag setters, the stored code is not cleared, so a later matching
-            // code will not reload over the unknown flag.
+            // The stored code is cleared, so a code that returns later reloads its flag over the
+            // unknown one.
             m_FlagRenderer.sprite = ResourceHandler.Instance.GetUnknownFlagSprite();
+            m_CurrentCountryCode = null;
         }            
     }
 

@@ -18,9 +18,8 @@ public class Rotator : MonoBehaviour
         {
             // Turns clockwise at 100 degrees per second.
             m_RotationZ -= 100 * Time.deltaTime;
-            // Quaternion x and y components are passed as Euler angles here, so the result depends
-            // on them being near 0.
-            transform.rotation = Quaternion.Euler(transform.rotation.x, transform.rotation.y, m_RotationZ);
+            // The X and Y tilt is kept as Euler angles; only Z turns.
+            transform.rotation = Quaternion.Euler(transform.eulerAngles.x, transform.eulerAngles.y, m_RotationZ);
         }
     }
 

@@ -234,8 +234,7 @@ public class SpringFollowCamera : MonoBehaviour
 
     }
 	/// <summary>
-	/// Wraps both angles into 0 to 360 but does not take the shorter way around, so 359 and 1 give
-	/// 358.
+	/// Wraps both angles into 0 to 360 and takes the shorter way around, so 359 and 1 give 2.
 	/// </summary>
 	float AngleDistance (float a  ,float b )
 	{
@@ -245,7 +244,7 @@ public class SpringFollowCamera : MonoBehaviour
 		a = Mathf.Repeat (a, 360);
 		b = Mathf.Repeat (b, 360);
 
-		return Mathf.Abs(b - a);
+		return Mathf.Min(Mathf.Abs(b - a), 360 - Mathf.Abs(b - a));
 	}
 
 
