@@ -512,8 +512,8 @@ public class GameHandler : Photon.MonoBehaviour
 
     public void RestartGameTimeExpired()
     {
-        // If the master never reported ready, the next match is force-started anyway; otherwise
-        // the master closes the restart window.
+        // If the master reported ready, the next match is force-started anyway; otherwise the
+        // master closes the restart window.
         if (m_PlayersWaitedForNextGame != null && PhotonNetwork.masterClient != null && !m_PlayersWaitedForNextGame.Contains(PhotonNetwork.masterClient.ID))
         {
             ForceStartGame();
@@ -521,6 +521,8 @@ public class GameHandler : Photon.MonoBehaviour
         {
             MasterClientHandler.Instance.MasterRestartGameEnded(false);
         }
+        // The window is over, so a ready report arriving later is ignored.
+        m_PlayersWaitedForNextGame = null;
     }
 
     public void SendReadyForNextGame()
@@ -538,6 +540,7 @@ public class GameHandler : Photon.MonoBehaviour
         // timer.
         if (m_PlayersWaitedForNextGame.Count == 0)
         {
+            m_PlayersWaitedForNextGame = null;
             ForceStartGame();
         }
     }

@@ -185,6 +185,19 @@ public class EndRoundTests
     }
 
     [Fact]
+    public void ReadyTappedInTheRestartWindowsLastFrameIsIgnoredOnceTheLobbyHasReopened()
+    {
+        // The ready report comes back from the server in the frame after the window closed.
+        string output = HostRun.Run(ToRestart + "wait 7.06; tap LobbyStartGameButton; show; wait 1; show");
+
+        string[] shows = HostRun.Shows(output);
+        Assert.Matches(@"room: \S+ 1/10 open .*gameState=Lobby ", shows[1]);
+        Assert.Contains("text: Waiting...  [LobbyHolder/LobbyStartGameButtonText]", shows[1]);
+        Assert.Matches(@"room: \S+ 1/10 open .*gameState=Lobby ", shows[2]);
+        Assert.Contains("text: START  [LobbyHolder/LobbyStartGameButtonText]", shows[2]);
+    }
+
+    [Fact]
     public void StatsAreSavedAfterEachRoundAndShownInTheOwnRowOnTheNextLaunch()
     {
         string prefs = Path.GetTempFileName();
