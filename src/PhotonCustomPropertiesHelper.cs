@@ -422,9 +422,10 @@ public static class PhotonCustomPropertiesHelper
             amns = Mathf.Clamp(amns, 0, cpuPlayers.CPUPlayerList.Count);
             for (int i = 0; i < amns; i++)
             {
-                // If the chosen team has no CPUs left, the slot is skipped without switching team,
-                // so fewer than amns may be removed.
-                var cpuActor = cpuPlayers.CPUPlayerList.Where(cpup => cpup.Team == cpuPlayerTeams[startingIndex].ToString()).LastOrDefault();
+                // If the chosen team has no CPUs left, the list's last CPU, of the other team, takes
+                // the slot, so amns CPUs are removed.
+                var cpuActor = cpuPlayers.CPUPlayerList.Where(cpup => cpup.Team == cpuPlayerTeams[startingIndex].ToString()).LastOrDefault()
+                    ?? cpuPlayers.CPUPlayerList.LastOrDefault();
                 if (cpuActor == null)
                 {
                     continue;
