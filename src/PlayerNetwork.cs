@@ -72,11 +72,14 @@ public class PlayerNetwork : Photon.MonoBehaviour
             /* Predict Future Position. ( X + Y + Z ) Multiplied By Seconds Expected For The Package To Arrive. */
             Vector3 predictionPos = m_RealPosition + (m_Speed * timePredicted);
 
+            /* Step Size. Once the player has stopped, the copy still closes its lag, at the player's top speed. */
+            float step = m_Speed == Vector3.zero ? m_ObservedPlayer.MaxSpeed : m_Speed.magnitude;
+
             /* Move Towards Target */
-            vMoveTo = Vector3.MoveTowards(transform.position, predictionPos, m_Speed.magnitude * Time.deltaTime);
+            vMoveTo = Vector3.MoveTowards(transform.position, predictionPos, step * Time.deltaTime);
 
             /* Move Towards Y Axis( Height ), */
-            vMoveTo.y = Mathf.Lerp(transform.position.y, m_RealPosition.y, m_Speed.magnitude * Time.deltaTime);
+            vMoveTo.y = Mathf.Lerp(transform.position.y, m_RealPosition.y, step * Time.deltaTime);
 
             /* Final Position */
             transform.position = vMoveTo;
