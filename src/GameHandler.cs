@@ -479,7 +479,7 @@ public class GameHandler : Photon.MonoBehaviour
             playerIDs[i] = players[i].ID;
         }
 
-        m_GameTimer.Initialize(PhotonNetwork.time, DefaultSettings.GameEndScreenScreenDuration, gameObject, "EndScreenTimeExpired");
+        m_GameTimer.Initialize(p_Time, DefaultSettings.GameEndScreenScreenDuration, gameObject, "EndScreenTimeExpired");
 
 
         GUIHandler.Instance.SetForEndGame();
@@ -497,7 +497,7 @@ public class GameHandler : Photon.MonoBehaviour
     [PunRPC]
     public void NetworkRestartGame(double p_Time)
     {
-        m_GameTimer.Initialize(PhotonNetwork.time, DefaultSettings.GameRestartGameDuration, gameObject, "RestartGameTimeExpired");
+        m_GameTimer.Initialize(p_Time, DefaultSettings.GameRestartGameDuration, gameObject, "RestartGameTimeExpired");
 
         // The interstitial is queued only when one is already loaded.
         InitializeLobby(AdHandler.Instance.IsInterstitialReady());

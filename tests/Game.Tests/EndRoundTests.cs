@@ -188,7 +188,7 @@ public class EndRoundTests
     public void ReadyTappedInTheRestartWindowsLastFrameIsIgnoredOnceTheLobbyHasReopened()
     {
         // The ready report comes back from the server in the frame after the window closed.
-        string output = HostRun.Run(ToRestart + "wait 7.06; tap LobbyStartGameButton; show; wait 1; show");
+        string output = HostRun.Run(ToRestart + "wait 7; tap LobbyStartGameButton; show; wait 1; show");
 
         string[] shows = HostRun.Shows(output);
         Assert.Matches(@"room: \S+ 1/10 open .*gameState=Lobby ", shows[1]);
