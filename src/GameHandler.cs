@@ -178,8 +178,9 @@ public class GameHandler : Photon.MonoBehaviour
 
     private void ShowInterstitial()
     {
-        // Subscribed just before showing and removed in the handler, so each ad fires the callback
-        // once.
+        // Subscribed just before showing and removed in the handler or at destroy, so each ad fires
+        // the callback once, also after an ad that never showed.
+        MoPubManager.OnInterstitialShownEvent -= OnInterstitialShown;
         MoPubManager.OnInterstitialShownEvent += OnInterstitialShown;
         AdHandler.Instance.ShowInterstitial();
     }
@@ -190,6 +191,11 @@ public class GameHandler : Photon.MonoBehaviour
         {
             GUILobbyHandler.Instance.CheckForceButton(PhotonCustomPropertiesHelper.GetRoomGameState() == GameState.GameRestart);
         }
+        MoPubManager.OnInterstitialShownEvent -= OnInterstitialShown;
+    }
+
+    void OnDestroy()
+    {
         MoPubManager.OnInterstitialShownEvent -= OnInterstitialShown;
     }
 
