@@ -115,7 +115,7 @@ public class GUILobbyHandler : Photon.MonoBehaviour
 			{
 				// Does not restart a countdown already running, or reset a button already enabled,
 				// when players join or leave.
-				if (!PlayerListHandler.Instance.GetLobbyStartButton().IsActive())
+				if (m_ForceButtonTimer == null && !PlayerListHandler.Instance.GetLobbyStartButton().IsActive())
 				{
 					PlayerListHandler.Instance.GetLobbyStartButton().SetActive(false);
 
