@@ -159,7 +159,7 @@ public class GUILobbyHandler : Photon.MonoBehaviour
 			// Toggle Force Button by default
 			PlayerListHandler.Instance.SetCPUPlayerControlsVisibility(PhotonNetwork.isMasterClient && PhotonCustomPropertiesHelper.GetRoomGameState() == GameState.Lobby);
 
-			if (PhotonNetwork.room.PlayerCount >= PhotonNetwork.room.MaxPlayers)	// If the room is full, there is no way we could add more CPU players, so disabling the control buttons
+			if (PhotonNetwork.room.PlayerCount + PhotonCustomPropertiesHelper.GetCPUPlayers().CPUPlayerList.Count >= PhotonNetwork.room.MaxPlayers)	// If the room is full, there is no way we could add more CPU players, so disabling the control buttons
 			{
 				PlayerListHandler.Instance.SetCPUPlayerControlsVisibility(false);
 			}
