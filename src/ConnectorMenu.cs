@@ -79,7 +79,7 @@ public class ConnectorMenu : Connector
 			SetStatusDisconnected();
 			break;
 		case ConnectionState.Disconnecting:
-			SetStatusDisconnected();
+			SetStatusDisconnecting();
 			break;
 		}
 	}
