@@ -263,7 +263,7 @@ public class VoteKickHandler : Photon.MonoBehaviour
         }
         foreach (SpriteRenderer l_VoteIcon in m_VoteIcons)
         {
-            Destroy(l_VoteIcon);
+            Destroy(l_VoteIcon.gameObject);
         }
         m_VoteIcons.Clear();
     }
