@@ -23,9 +23,9 @@ public class Timer
 
     public void Update()
     {
-        // A start of zero or below means idle; it is set to -1 before callbacks so firing happens
-        // only once and a callback can restart the timer.
-        if (m_Start > 0 && GetTimeLeft() <= 0)
+        // A negative start means idle; it is set to -1 before callbacks so firing happens only once
+        // and a callback can restart the timer.
+        if (m_Start >= 0 && GetTimeLeft() <= 0)
         {
             m_Start = -1;
 
