@@ -302,8 +302,9 @@ public class MasterClientHandler : Photon.MonoBehaviour {
 		}
 		int[] alivePlayer = GameHandler.Instance.GetAlivePlayers ();
 		int survivorAlive = alivePlayer [0]; int hunterAlive = alivePlayer [1];
-		// GetAlivePlayers returns the prop count at index 0 and the hunter count at index 1. One
-		// side reaching zero ends the game only when DEBUG_ENDGAMEALONE is set.
+		// GetAlivePlayers returns the hunter count at index 0 and the prop count at index 1, so, as
+		// in MasterCheckTeams, the names are swapped: survivorAlive counts hunters and hunterAlive
+		// props. One side reaching zero ends the game only when DEBUG_ENDGAMEALONE is set.
 		if (hunterAlive == 0 && survivorAlive == 0) {
 			GameHandler.Instance.PrepareEndGame (Team.none);
 		} else if (hunterAlive == 0 && DefaultSettings.DEBUG_ENDGAMEALONE) {
