@@ -340,7 +340,15 @@ public static partial class Scenes
             prop.transform.localScale = Vector3.one * 2f;
             prop.AddComponent<MeshFilter>().mesh = new Mesh { name = props[i], bounds = new Bounds(new Vector3(0, 0.5f, 0), Vector3.one) };
             prop.AddComponent<MeshRenderer>();
-            prop.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+            prop.AddComponent<BoxCollider>().center = new Vector3(0, props[i] == "Bench" ? 0.25f : 0.5f, 0);
+            if (props[i] == "Bench")
+            {
+                // A bench is two boxes on its one object, the seat and the back above it.
+                prop.GetComponent<BoxCollider>().size = new Vector3(1, 0.5f, 1);
+                BoxCollider back = prop.AddComponent<BoxCollider>();
+                back.center = new Vector3(0, 0.75f, 0);
+                back.size = new Vector3(1, 0.5f, 1);
+            }
             View(prop.AddComponent<Prop>());
         }
         for (int i = 0; i < 10; i++)

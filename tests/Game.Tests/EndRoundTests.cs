@@ -39,6 +39,16 @@ public class EndRoundTests
     }
 
     [Fact]
+    public void CpuPropsStillHideWhenTheyLookAtABenchOfTwoColliders()
+    {
+        // Each Bench is two boxes on its one object, within sight of the CPU props as they choose.
+        string output = HostRun.Run(ToRound + "wait 16; show");
+
+        Assert.DoesNotContain("[exception]", output);
+        Assert.Equal(2, Regex.Matches(HostRun.Shows(output)[1], @"\) prop\n  health 100, facing 0, disguised as ").Count);
+    }
+
+    [Fact]
     public void CpuHunterWaitsThenPatrolsChasesAPropItSeesAndShootsIt()
     {
         string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 9; show; wait 1; show; wait 1; tap StatsButton; show");

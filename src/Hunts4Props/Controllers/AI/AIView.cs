@@ -60,7 +60,7 @@ namespace Hunts4Props.Controllers.AI
                     // to the first collider the ray hits.
                     if (Physics.Raycast(ray, out hit, distanceToTarget))
                     {
-                        VisibleTargets.Add(target, hit.distance);
+                        VisibleTargets[target] = hit.distance;
                     }
                 }
             }
