@@ -11,9 +11,9 @@ public class EndRoundTests
     private const string ToEndScreen = ToRound + "wait 203; ";
     private const string ToRestart = ToRound + "wait 213; ";
 
-    // As a prop: to the Barrel at (2, 0, 6) beside the Crate a CPU prop hides as, or to the far
+    // As a prop: to the Crate at (6, 0, 6) beside the Bench a CPU prop hides as, or to the far
     // Barrel at (-10, 0, 6), and into its shape; self-destructing is allowed 10 s into the hunt.
-    private const string HideByTheCrate = ToRound + "wait 4; drag LeftJoystick 118 -24 0.45; wait 1; tap ActionButton; wait 22.5; ";
+    private const string HideByTheBench = ToRound + "wait 4; drag LeftJoystick 119 -14 0.75; wait 1; tap ActionButton; wait 22.5; ";
     private const string HideFarAway = ToRound + "wait 4; drag LeftJoystick 24 118 0.2; wait 1; tap ActionButton; wait 23; ";
     private const string SelfDestruct = "hold 640,200 3.5; ";
 
@@ -32,9 +32,9 @@ public class EndRoundTests
         Assert.Contains("avatar: yelloweagle74 at (-4.2, 1.0, 2.4) prop", shows[1]);
         Assert.Contains("avatar: quickcat21 at (28.1, 1.0, 3.4) prop", shows[2]);
         Assert.Contains("avatar: yelloweagle74 at (-6.6, 1.0, 36.2) prop", shows[2]);
-        Assert.Contains("avatar: PlayerSurvivor(Clone) at (2.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Barrel\n", shows[3]);
+        Assert.Contains("avatar: PlayerSurvivor(Clone) at (10.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Bench\n", shows[3]);
         Assert.Contains("avatar: PlayerSurvivor(Clone) at (-6.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Crate\n", shows[3]);
-        Assert.DoesNotContain("prop: Barrel at (2.0, 0.0, 6.0)", shows[3]);
+        Assert.DoesNotContain("prop: Bench at (10.0, 0.0, 6.0)", shows[3]);
         Assert.DoesNotContain("prop: Crate at (-6.0, 0.0, 6.0)", shows[3]);
     }
 
@@ -49,19 +49,33 @@ public class EndRoundTests
     }
 
     [Fact]
+    public void CpuHuntersDoNotSeeAPropStandingBehindAProp()
+    {
+        // Behind the Crate, out of sight from both hunters' spawns: a second after they are let
+        // go, they still wait there to patrol instead of running at the player.
+        string output = HostRun.Run(ToRound + "wait 3.5; drag LeftJoystick 60 104 0.4; drag LeftJoystick 104 -60 0.1; wait 15; show", null, "--set", AsProp);
+
+        string show = HostRun.Shows(output)[1];
+        Assert.Contains("gameState=Game ", show);
+        Assert.Contains("avatar: Player at (-6.0, 1.0, 9.3) prop", show);
+        Assert.Contains("avatar: quickcat21 at (-8.0, 1.0, -12.0) hunter", show);
+        Assert.Contains("avatar: dancingcat10 at (-4.0, 1.0, -12.0) hunter", show);
+    }
+
+    [Fact]
     public void CpuHunterWaitsThenPatrolsChasesAPropItSeesAndShootsIt()
     {
-        string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 9; show; wait 1; show; wait 1; tap StatsButton; show");
+        string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 81; show; wait 2; show; wait 1; tap StatsButton; show");
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=GameStarting ", shows[1]);
         Assert.Contains("avatar: dancingcat10 at (-4.0, 1.0, -12.0) hunter", shows[1]);
         Assert.Contains("gameState=Game ", shows[2]);
         Assert.Contains("avatar: dancingcat10 at (-22.0, 1.0, -37.5) hunter", shows[2]);
-        Assert.Contains("avatar: dancingcat10 at (-15.7, 1.0, -0.3) hunter\n  health 100, facing 156\n", shows[3]);
-        Assert.Contains("avatar: quickcat21 at (-2.0, 1.0, -4.9) prop\n  health 100,", shows[3]);
-        Assert.Contains("avatar: dancingcat10 at (-8.6, 1.0, -16.3) hunter", shows[4]);
-        Assert.Contains("avatar: quickcat21 at (-9.0, 1.0, -21.5) prop\n  health 50,", shows[4]);
+        Assert.Contains("avatar: dancingcat10 at (-21.6, 1.0, 10.5) hunter\n  health 100, facing 168\n", shows[3]);
+        Assert.Contains("avatar: yelloweagle74 at (-10.0, 1.0, -2.3) prop\n  health 100,", shows[3]);
+        Assert.Contains("avatar: dancingcat10 at (-16.8, 1.0, -9.4) hunter", shows[4]);
+        Assert.Contains("avatar: yelloweagle74 at (-16.8, 1.0, -9.4) prop\n  health 50,", shows[4]);
         Assert.Contains("text: dancingcat10  [HunterPlayer2/NameRenderer]", shows[5]);
         Assert.Matches(@"text: [1-9]\d?%  \[HunterPlayer2/AccuracyRenderer\]", shows[5]);
     }
@@ -69,7 +83,7 @@ public class EndRoundTests
     [Fact]
     public void HuntersWinWhenTheLastPropDiesTheAvatarsGoAndTheEndScreenOpens()
     {
-        string output = HostRun.Run(HideByTheCrate + SelfDestruct + "show; wait 2; show; tap PropPlayer1/WrapperButton; show", null, "--set", AsProp);
+        string output = HostRun.Run(HideByTheBench + SelfDestruct + "show; wait 2; show; tap PropPlayer1/WrapperButton; show", null, "--set", AsProp);
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=GameEnding ", shows[1]);
@@ -100,7 +114,7 @@ public class EndRoundTests
     public void SpectatingSkipsDeadHunters()
     {
         // A CPU hunter stands on the player, who blows up with it.
-        string output = HostRun.Run(ToRound + "wait 47; " + SelfDestruct + "show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
+        string output = HostRun.Run(ToRound + "wait 52; " + SelfDestruct + "show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#FD3F13>quickcat21</color>", shows[1]);
@@ -112,7 +126,7 @@ public class EndRoundTests
     public void SpectatingInTheNextRoundPicksOnlyItsPlayers()
     {
         // Dead as a prop in round 1, then as a hunter on its own landmine in round 2.
-        string output = HostRun.Run(HideByTheCrate + SelfDestruct + "wait 15; tap LobbyStartGameButton; wait 25; hold 720,480 1; wait 5; drag LeftJoystick 60 104 0.9; tap 640,200; show", null, "--set", AsProp);
+        string output = HostRun.Run(HideByTheBench + SelfDestruct + "wait 15; tap LobbyStartGameButton; wait 24; hold 720,480 1; wait 5; drag LeftJoystick 60 104 0.9; tap 640,200; show", null, "--set", AsProp);
 
         string show = HostRun.Shows(output)[1];
         Assert.Contains("text: <color=#00C0FF>Player</color> has committed suicide", show);

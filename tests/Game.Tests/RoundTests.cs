@@ -5,7 +5,7 @@ using static HostRun;
 public class RoundTests
 {
     // After the early start is confirmed: a 3 s countdown, then the hunters' 15 s wait.
-    // The hunt is on; the two CPU props hide as the Barrel at (2, 0, 6) and the Crate at (-6, 0, 6).
+    // The hunt is on; the two CPU props hide as the Bench at (10, 0, 6) and the Crate at (-6, 0, 6).
     private const string ToHunt = ToRound + "wait 19; ";
 
     /// <summary>The avatar line (with its health line) of the avatar standing at the position given, e.g. "(-6.0, 1.0, 6.0)".</summary>
@@ -50,14 +50,14 @@ public class RoundTests
     public void HunterShootsADisguisedPropOutOfItsShapeThenKillsIt()
     {
         // From north-east of the Crate, facing it: the first shot hits the disguise, the survivor
-        // steps out beside it, still in the line of fire.
-        string output = HostRun.Run(ToHunt + "drag LeftJoystick 93 75 1.35; drag RightJoystick -97 -26 0.3; show; hold ActionButton 0.3; show; hold ActionButton 0.3; show; wait 1; tap StatsButton; show");
+        // hides again in the Barrel beyond it, which the second shot hits after a small turn.
+        string output = HostRun.Run(ToHunt + "drag LeftJoystick 93 75 1.35; drag RightJoystick -97 -26 0.3; show; hold ActionButton 0.3; show; drag RightJoystick -120 -10 0.3; hold ActionButton 0.3; show; wait 1; tap StatsButton; show");
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("health 100, facing 0, disguised as Crate", Avatar(shows[1], "(-6.0, 1.0, 6.0)"));
-        Assert.Contains("avatar: yelloweagle74 at (-5.0, 1.0, 7.0) prop\n  health 50, facing 0\n", shows[2]);
+        Assert.Contains("health 50, facing 0, disguised as Barrel", Avatar(shows[2], "(-10.0, 1.0, 6.0)"));
         Assert.Contains("prop: Crate at (-6.0, 0.0, 6.0)", shows[2]);
-        Assert.Contains("health 0, facing 0", Avatar(shows[3], "(-5.0, 1.0, 7.0)"));
+        Assert.Contains("health 0, facing 0", Avatar(shows[3], "(-9.0, 1.0, 7.0)"));
         Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#FD3F13>yelloweagle74</color>" + Flash, shows[3]);
         Assert.Contains("text: 1  [HunterPlayer1/KillsRenderer]", shows[4]);
         Assert.Contains("text: 100%  [HunterPlayer1/AccuracyRenderer]", shows[4]);
@@ -66,18 +66,19 @@ public class RoundTests
     [Fact]
     public void LandmineIsThrownArmsAndBlowsUpWhenTheHunterReachesItHurtingThoseInRange()
     {
-        // Aimed at the ground ahead, then walked onto once armed: the hunter is at its centre, the
-        // Crate prop within the outer radius, the Barrel prop's disguise at its edge.
-        string output = HostRun.Run(ToHunt + "hold 720,480 1; wait 1; show; wait 4; drag LeftJoystick 60 104 0.9; show");
+        // Aimed at the ground ahead on the right, then walked onto once armed: the hunter is at its
+        // centre, the Crate prop within the outer radius (it hides again, in the Bench beside it),
+        // the Bench prop's disguise at its edge.
+        string output = HostRun.Run(ToHunt + "hold 880,420 1; wait 1; show; wait 4; drag LeftJoystick 109 50 1.2; show");
 
         string[] shows = HostRun.Shows(output);
         Assert.Single(shows[1].Split('\n'), line => line.StartsWith("landmine: "));
         Assert.Contains("text: 2  [MinesPanel/MinesAmountTextMesh]", shows[1]);
         Assert.DoesNotContain("landmine: ", shows[2]);
-        Assert.Contains("health 0, facing 0", Avatar(shows[2], "(-8.1, 0.9, -0.7)"));
+        Assert.Contains("health 0, facing 35", Avatar(shows[2], "(0.1, 0.8, -0.6)"));
         Assert.Contains("text: <color=#00C0FF>Player</color> has committed suicide" + Flash, shows[2]);
-        Assert.Contains("avatar: yelloweagle74 at (-5.1, 1.0, 7.5) prop\n  health 55,", shows[2]);
-        Assert.Contains("avatar: quickcat21 at (2.4, 1.0, 7.9) prop\n  health 88,", shows[2]);
+        Assert.Contains("health 74, facing 0, disguised as Bench", Avatar(shows[2], "(-2.0, 1.0, 6.0)"));
+        Assert.Contains("avatar: quickcat21 at (8.6, 1.0, 7.1) prop\n  health 87,", shows[2]);
     }
 
     [Fact]
@@ -102,12 +103,12 @@ public class RoundTests
     public void ShotDamageFallsOffBeyondCloseRangeAndAShotIntoAPlainPropCountsAsAMiss()
     {
         // From the spawn, 16.5 away: the first shot hits the Crate disguise, the second the Crate
-        // itself once the prop has stepped out of the line of fire.
+        // itself once the prop has left it for the Barrel beside it.
         string output = HostRun.Run(ToHunt + "drag RightJoystick 59 81 1; hold ActionButton 0.3; show; hold ActionButton 0.3; wait 1; tap StatsButton; show");
 
         string[] shows = HostRun.Shows(output);
-        Assert.Contains("avatar: yelloweagle74 at (-5.0, 1.0, 7.0) prop\n  health 67, facing 0\n", shows[1]);
-        Assert.Contains("avatar: yelloweagle74 at (-5.0, 1.0, 7.0) prop\n  health 67, facing 0\n", shows[2]);
+        Assert.Contains("avatar: PlayerSurvivor(Clone) at (-10.0, 1.0, 6.0) prop\n  health 67, facing 0, disguised as Barrel\n", shows[1]);
+        Assert.Contains("avatar: PlayerSurvivor(Clone) at (-10.0, 1.0, 6.0) prop\n  health 67, facing 0, disguised as Barrel\n", shows[2]);
         Assert.Contains("text: 50%  [HunterPlayer1/AccuracyRenderer]", shows[2]);
     }
 

@@ -89,6 +89,19 @@ namespace UnityEngine
             return t;
         }
 
+        // True for the parent itself and for any transform below it.
+        public bool IsChildOf(Transform parent)
+        {
+            for (Transform t = this; !(t is null); t = t.m_Parent)
+            {
+                if (ReferenceEquals(t, parent))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }

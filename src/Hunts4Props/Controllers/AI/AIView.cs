@@ -56,9 +56,10 @@ namespace Hunts4Props.Controllers.AI
                     float distanceToTarget = Vector3.Distance(transform.position, target.position);
                     RaycastHit hit;
                     Ray ray = new Ray(transform.position, directionToTarget);
-                    // The ray is capped at the target's distance. The value kept is the distance
-                    // to the first collider the ray hits.
-                    if (Physics.Raycast(ray, out hit, distanceToTarget))
+                    // The ray is capped at the target's distance. The target counts as visible
+                    // only when the first collider the ray hits is the target's own (or a child's),
+                    // and the value kept is the distance to it.
+                    if (Physics.Raycast(ray, out hit, distanceToTarget) && hit.transform.IsChildOf(target))
                     {
                         VisibleTargets[target] = hit.distance;
                     }

@@ -221,7 +221,7 @@ namespace Hunts4Props.Controllers.AI
             List<Transform> filteredProps = new List<Transform>();
             foreach (var item in props)
             {
-                if (Vector3.Distance(transform.position, item.transform.position) <= threeshold)
+                if (Vector3.Distance(transform.position, item.transform.position) <= threeshold && item.GetComponent<Prop>())
                     filteredProps.Add(item);
             }
 
