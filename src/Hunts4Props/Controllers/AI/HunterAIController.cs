@@ -27,12 +27,13 @@ namespace Hunts4Props.Controllers.AI
         private List<PlayerSurvivor> m_playerSurvivors = new List<PlayerSurvivor>();
         /// <summary>
         /// The list is filled lazily and only re-queried while empty. Survivors that appear after
-        /// the first fill are not added.
+        /// the first fill are not added; destroyed ones are dropped.
         /// </summary>
         private List<PlayerSurvivor> _playerSurvivors
         {
             get
             {
+                m_playerSurvivors.RemoveAll(survivor => survivor == null);
                 if(m_playerSurvivors.Count == 0)
                 {
                     PlayerSurvivor[] survivors = FindObjectsOfType<PlayerSurvivor>();
