@@ -485,7 +485,7 @@ public class Player : Photon.MonoBehaviour, TouchAction
             l_DamagedByPlayer.AddDamageDone(p_Damage);
         }
 
-        if (this.m_CurrentHealth <= 0f) {
+        if (this.m_CurrentHealth <= 0f && !this.m_IsDead) {
             Die(p_DamageByPlayerGUID, p_CheckAlivePlayers);
         }
 
