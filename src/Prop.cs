@@ -148,16 +148,13 @@ public class Prop : Photon.MonoBehaviour {
 	private void UpdateGlow(float p_LerpVal) {
 		/// For every material
 		foreach(Material m in this.GetComponent<Renderer>().materials) {		
-			Renderer renderer = GetComponent<Renderer>();
-			Material mat = renderer.material;
-			
 			// The lerp value 0.5 gives a glow of 0.1 and a colour halfway between the two golds.
 			float glowVal = Mathf.Lerp(m_GlowMin, m_GlowMax, p_LerpVal);
 			Color glowColor = Color.Lerp(m_GlowColorMin, m_GlowColorMax, p_LerpVal);
 			
 			Color finalColor = glowColor * Mathf.LinearToGammaSpace(glowVal);
 			
-			mat.SetColor("_EmissionColor", finalColor);
+			m.SetColor("_EmissionColor", finalColor);
 		}
 	}
 }
