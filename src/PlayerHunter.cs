@@ -380,10 +380,10 @@ public class PlayerHunter : Player
             // Turns the hunter to face from the socket toward the ground point on the xz plane.
             m_GrenadeWantedRotation = Quaternion.Euler(0, ((float)(((rot) * Mathf.Rad2Deg)) + 90) * -1, 0);
             m_GrenadePoint = gHit.point;
-        }
 
-        // The RPC is sent even when the world raycast misses, so the last grenade point is used.
-        photonView.RPC("NetworkStartThrowGrenade", PhotonTargets.All, null);
+            // The throw starts only when the world raycast finds a point to aim at.
+            photonView.RPC("NetworkStartThrowGrenade", PhotonTargets.All, null);
+        }
     }
 
     [PunRPC]
