@@ -221,6 +221,18 @@ public class PlayerHunter : Player
         /* Raycast for a hit */
         float hitDist = 100.0f;
 
+        // Every shot counts as fired, also one that hits no collider within 100 units and shows a
+        // full-length trail; only the local player or a CPU counts stats.
+        if (Player.MyPlayer == (this) || ActorData.CPUPlayerData != null)
+        {
+            ++m_ShotsFired;
+
+            if (Player.MyPlayer == (this))
+                PlayerStatsHandler.Instance.AddScore(PlayerStat.hunter_shotsFired, 1);
+            else if (ActorData.CPUPlayerData != null)
+                PlayerStatsHandler.Instance.AddAIScore(ActorData.GUID, PlayerStat.hunter_shotsFired, 1);
+        }
+
         /* Reycast for finding hit */
         RaycastHit hit;
         if (Physics.Raycast(m_BulletSpawnSocket.position, m_BulletSpawnSocket.forward, out hit, hitDist))
@@ -231,16 +243,6 @@ public class PlayerHunter : Player
             // only for the visuals.
             if (Player.MyPlayer == (this) || ActorData.CPUPlayerData != null)
             {
-                ++m_ShotsFired;
-
-                if (Player.MyPlayer == (this))
-                    PlayerStatsHandler.Instance.AddScore(PlayerStat.hunter_shotsFired, 1);
-                else if (ActorData.CPUPlayerData != null)
-                    PlayerStatsHandler.Instance.AddAIScore(ActorData.GUID, PlayerStat.hunter_shotsFired, 1);
-
-
-                // Shots that hit no collider within 100 units still show a full-length trail but
-                // never count as fired.
                 Player hit_player               = hit.transform.GetComponent<Player>();
                 PlayerTarget hit_targetAltar    = hit.transform.GetComponent<PlayerTarget>();
                 Prop hit_prop                   = hit.transform.GetComponent<Prop>();
