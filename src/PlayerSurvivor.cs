@@ -125,7 +125,7 @@ public class PlayerSurvivor : Player {
 		bool result = (m_ActionCDTimer < 0 || Time.time - m_ActionCDTimer > 1);
 		if(!result && Player.MyPlayer == this) {
 			ChatHandler.Instance.SendSystemMessage("You can't do that yet", true);
-		} else {
+		} else if(result) {
 			m_ActionCDTimer = -1;
 		}
 		return result;
