@@ -11,6 +11,10 @@ public class Grenade : Photon.MonoBehaviour
     public Explosion m_Explosion;
     #endregion
 
+    #region Private Properties
+    private bool m_Exploded;
+    #endregion
+
     #region MonoBehaviour Functions
     private void Start()
     {
@@ -30,10 +34,11 @@ public class Grenade : Photon.MonoBehaviour
     #region Private Functions
     private void Explode()
     {
-        // Only the owner explodes it, so one explosion is spawned however many clients see the
-        // collision.
-        if(photonView.isMine)
+        // Only the owner explodes it, and only once, so one explosion is spawned however many
+        // clients see the collision and however many colliders it touches before it is gone.
+        if(photonView.isMine && !m_Exploded)
         {
+            m_Exploded = true;
             // Removes the grenade everywhere before the network explosion is created at its last
             // position.
             photonView.RPC("NetworkExplode", PhotonTargets.All);
