@@ -59,7 +59,7 @@ namespace Hunts4Props.Controllers.AI
                     // The ray is capped at the target's distance. The target counts as visible
                     // only when the first collider the ray hits is the target's own (or a child's),
                     // and the value kept is the distance to it.
-                    if (Physics.Raycast(ray, out hit, distanceToTarget) && hit.transform.IsChildOf(target))
+                    if (Physics.Raycast(ray, out hit, distanceToTarget) && hit.collider.transform.IsChildOf(target))
                     {
                         VisibleTargets[target] = hit.distance;
                     }
