@@ -66,6 +66,11 @@ public class GUIPositioner2 : MonoBehaviour
     /// </summary>
     void OnDestroy()
     {
+        LeaveParent();
+    }
+
+    private void LeaveParent()
+    {
         if (m_Parent != null && m_Parent.GetComponent<GUIPositioner2>() != null)
         {
             m_Parent.GetComponent<GUIPositioner2>().positionUpdatedDelegate -= UpdatePosition;
@@ -163,10 +168,7 @@ public class GUIPositioner2 : MonoBehaviour
 
     public void Reset(bool p_UpdatePos = true)
     {
-        if (m_Parent != null && m_Parent.GetComponent<GUIPositioner2>() != null)
-        {
-            m_Parent.GetComponent<GUIPositioner2>().positionUpdatedDelegate -= UpdatePosition;
-        }
+        LeaveParent();
 
         m_Parent = null;
         m_PositionPercent = Vector2.zero;
@@ -183,10 +185,7 @@ public class GUIPositioner2 : MonoBehaviour
     public void SetParent(GameObject p_Parent, bool p_UpdatePos = true)
     {
         // The old parent's updates no longer move this object; the new parent's do, as in Awake.
-        if (m_Parent != null && m_Parent.GetComponent<GUIPositioner2>() != null)
-        {
-            m_Parent.GetComponent<GUIPositioner2>().positionUpdatedDelegate -= UpdatePosition;
-        }
+        LeaveParent();
 
         m_Parent = p_Parent;
 
