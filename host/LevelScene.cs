@@ -81,11 +81,12 @@ public static partial class Scenes
             hunter.m_BulletTrail = trail;
             hunter.m_GroundMask = 1;
             model.gameObject.AddComponent<TrooperAnimationEventReciever>().m_Owner = hunter;
-            // The rig: the gun socket at chest height points ahead once Start turns it by (-90, 90, -90).
+            // The rig: the gun socket at chest height, inside the hunter's own capsule so that a shot
+            // still hits a prop it touches, points ahead once Start turns it by (-90, 90, -90).
             hunter.m_Spine = Builder.Node("Spine", hunter.gameObject).transform;
             hunter.m_Spine.localPosition = new Vector3(0, 0.2f, 0);
             hunter.m_BulletSpawnSocket = Builder.Node("BulletSpawnSocket", hunter.gameObject).transform;
-            hunter.m_BulletSpawnSocket.localPosition = new Vector3(0, 0.4f, 0.6f);
+            hunter.m_BulletSpawnSocket.localPosition = new Vector3(0, 0.4f, 0.4f);
             hunter.m_BulletSpawnSocket.localRotation = Quaternion.Inverse(Quaternion.Euler(-90, 90, -90));
             hunter.m_GrenadeSpawnSocket = Builder.Node("GrenadeSpawnSocket", hunter.gameObject).transform;
             hunter.m_GrenadeSpawnSocket.localPosition = new Vector3(0.4f, 0.6f, 0);

@@ -53,7 +53,7 @@ public class EndRoundTests
     {
         // Behind the Crate, out of sight from both hunters' spawns: a second after they are let
         // go, they still wait there to patrol instead of running at the player.
-        string output = HostRun.Run(ToRound + "wait 3.5; drag LeftJoystick 60 104 0.4; drag LeftJoystick 104 -60 0.1; wait 15; show", null, "--set", AsProp);
+        string output = HostRun.Run(BehindTheCrate + "wait 15; show", null, "--set", AsProp);
 
         string show = HostRun.Shows(output)[1];
         Assert.Contains("gameState=Game ", show);
@@ -65,19 +65,31 @@ public class EndRoundTests
     [Fact]
     public void CpuHunterWaitsThenPatrolsChasesAPropItSeesAndShootsIt()
     {
-        string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 81; show; wait 2; show; wait 1; tap StatsButton; show");
+        string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 106; show; wait 1; show; wait 1; tap StatsButton; show");
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=GameStarting ", shows[1]);
         Assert.Contains("avatar: dancingcat10 at (-4.0, 1.0, -12.0) hunter", shows[1]);
         Assert.Contains("gameState=Game ", shows[2]);
         Assert.Contains("avatar: dancingcat10 at (-22.0, 1.0, -37.5) hunter", shows[2]);
-        Assert.Contains("avatar: dancingcat10 at (-21.6, 1.0, 10.5) hunter\n  health 100, facing 168\n", shows[3]);
-        Assert.Contains("avatar: yelloweagle74 at (-10.0, 1.0, -2.3) prop\n  health 100,", shows[3]);
-        Assert.Contains("avatar: dancingcat10 at (-16.8, 1.0, -9.4) hunter", shows[4]);
-        Assert.Contains("avatar: yelloweagle74 at (-16.8, 1.0, -9.4) prop\n  health 50,", shows[4]);
+        Assert.Contains("avatar: dancingcat10 at (-39.7, 1.0, -12.7) hunter\n  health 100, facing 5\n", shows[3]);
+        Assert.Contains("avatar: yelloweagle74 at (-37.7, 1.0, 10.3) prop\n  health 100,", shows[3]);
+        Assert.Contains("avatar: dancingcat10 at (-31.3, 1.0, 1.8) hunter", shows[4]);
+        Assert.Contains("avatar: yelloweagle74 at (-24.5, 1.0, 3.2) prop\n  health 50,", shows[4]);
         Assert.Contains("text: dancingcat10  [HunterPlayer2/NameRenderer]", shows[5]);
         Assert.Matches(@"text: [1-9]\d?%  \[HunterPlayer2/AccuracyRenderer\]", shows[5]);
+    }
+
+    [Fact]
+    public void CpuHunterStopsBesideAPropStandingInTheOpenAndShootsItDead()
+    {
+        // Both hunters run at the player, who stands at its spawn, as the hunt begins.
+        string output = HostRun.Run(ToRound + "wait 22.5; show; wait 1; show", null, "--set", AsProp);
+
+        string[] shows = HostRun.Shows(output);
+        Assert.Contains("avatar: quickcat21 at (-8.0, 1.0, -1.0) hunter", shows[1]);
+        Assert.Contains("text: 50  [HealthPanel/HealthAmountTextMesh]", shows[1]);
+        Assert.Contains("text: <color=#FD3F13>quickcat21</color> killed <color=#00C0FF>Player</color>", shows[2]);
     }
 
     [Fact]
@@ -100,7 +112,8 @@ public class EndRoundTests
     [Fact]
     public void AfterThePlayerDiesEachTapMovesTheCameraToTheNextLiveHunter()
     {
-        string output = HostRun.Run(HideFarAway + SelfDestruct + "show; tap 640,200; show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
+        // A CPU hunter comes up to the player's Barrel and shoots the player before it can blow up.
+        string output = HostRun.Run(HideFarAway + "show; tap 640,200; show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=Game ", shows[1]);
@@ -113,8 +126,8 @@ public class EndRoundTests
     [Fact]
     public void SpectatingSkipsDeadHunters()
     {
-        // A CPU hunter stands on the player, who blows up with it.
-        string output = HostRun.Run(ToRound + "wait 52; " + SelfDestruct + "show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
+        // A CPU hunter comes round the Crate to the player, who blows up with it.
+        string output = HostRun.Run(BehindTheCrate + "wait 29; " + SelfDestruct + "show; tap 640,200; show; tap 640,200; show", null, "--set", AsProp);
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("text: <color=#00C0FF>Player</color> killed <color=#FD3F13>quickcat21</color>", shows[1]);
@@ -239,7 +252,8 @@ public class EndRoundTests
         Assert.Contains("text: 1  [HunterPlayer1/GamesPlayedRenderer]", lobby);
         Assert.Matches(@"text: 3:\d\d  \[HunterPlayer1/TimePlayedRenderer\]", lobby);
         Assert.Contains("i GamesPlayed 2\n", File.ReadAllText(prefs));
-        Assert.Contains("i SecondsPlayed 360\n", File.ReadAllText(prefs));
+        // The hunters win the second round, of three against three, after 110 s.
+        Assert.Contains("i SecondsPlayed 290\n", File.ReadAllText(prefs));
         Assert.Contains("i hunter_gamesPlayed 2\n", File.ReadAllText(prefs));
     }
 

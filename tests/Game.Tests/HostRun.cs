@@ -9,6 +9,8 @@ public static class HostRun
     public const string ToLobby = "wait 1; tap StartButton; tap SummervilleLevelButton; wait 8; ";
     public const string ToRound = ToLobby + "tap LobbyStartGameButton; tap GreenButton; ";
     public const string AsProp = "DEBUG_START_AS_PROP=true";
+    // As a prop: behind the Crate at (-6, 0, 6), out of the CPU hunters' sight from their spawns.
+    public const string BehindTheCrate = ToRound + "wait 3.5; drag LeftJoystick 60 104 0.4; drag LeftJoystick 104 -60 0.1; ";
     public const string Flash = "  [FlashText(Clone)/Text]";
 
     public static string Run(string commands, string prefs = null, params string[] args)

@@ -53,7 +53,7 @@ public class MatchTests
     [Fact]
     public void KillLineFlashesAndFadesWhileTheWindowIsClosedAndTheKilledRowFades()
     {
-        string output = HostRun.Run(ToHunt + "wait 29; hold 640,200 3.5; show; wait 1.9; show; wait 1; show; tap StatsButton; show", null, "--set", AsProp);
+        string output = HostRun.Run(BehindTheCrate + "wait 26; hold 640,200 3.5; show; wait 1.9; show; wait 1; show; tap StatsButton; show", null, "--set", AsProp);
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("text: <color=#00C0FF>Player</color> has committed suicide" + Flash + "\n", shows[1]);

@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.AI: a NavMeshAgent walking straight to its destination over the ground, NavMesh.SamplePosition.
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine.AI
@@ -32,7 +33,7 @@ namespace UnityEngine.AI
             return float.IsFinite(hit.position.x);
         }
 
-        private static bool Baked(Collider c)
+        internal static bool Baked(Collider c)
         {
             for (Transform t = c.transform; t != null; t = t.parent)
             {
@@ -101,9 +102,43 @@ namespace UnityEngine.AI
             {
                 next.y = ground.point.y + (pos.y - bottom);
             }
+            Collider blocker = Blocker(next - pos);
+            if (blocker != null)
+            {
+                // It slides along the body in its way where that keeps it clear, else it stops.
+                Vector3 away = pos - blocker.bounds.center;
+                away.y = 0f;
+                Vector3 slide = next - pos - away.normalized * Vector3.Dot(next - pos, away.normalized);
+                next = Blocker(slide) == null ? pos + slide : pos;
+                m_Speed = next == pos ? 0f : m_Speed;
+            }
             m_Velocity = (next - pos) / dt;
             transform.position = next;
             transform.rotation = Quaternion.RotateTowards(transform.rotation, Quaternion.LookRotation(dir), AngularSpeed * dt);
+        }
+
+        // As in the engine, bodies do not rest inside each other: the step is not taken when it
+        // brings one of the agent's solid colliders into a solid collider of another body (an
+        // object with a Rigidbody) that it was not already in. The collider in the way, or null.
+        private Collider Blocker(Vector3 step)
+        {
+            List<Collider> own = Physics.OwnColliders(transform, false).FindAll(c => !c.isTrigger);
+            foreach (Collider other in Physics.Live(Physics.AllLayers, false))
+            {
+                if (Shapes.IsUnder(other.transform, transform) || NavMesh.Baked(other))
+                {
+                    continue;
+                }
+                foreach (Collider c in own)
+                {
+                    Bounds moved = new Bounds(c.bounds.center + step, c.bounds.size);
+                    if (Shapes.Overlap(moved, other.bounds, 0f) && Shapes.Penetrates(c, step, other) && !Shapes.Penetrates(c, Vector3.zero, other))
+                    {
+                        return other;
+                    }
+                }
+            }
+            return null;
         }
     }
 }

@@ -33,6 +33,14 @@ namespace UnityEngine
         // Distance from the point to the shape (0 inside).
         internal abstract float DistanceTo(Vector3 point);
 
+        // The shape as a segment grown by a radius (spheres and capsules); false for a box.
+        internal virtual bool Core(out Vector3 a, out Vector3 b, out float r)
+        {
+            a = b = Vector3.zero;
+            r = 0f;
+            return false;
+        }
+
         internal bool Live => this != null && enabled && gameObject.activeInHierarchy;
     }
 
@@ -72,6 +80,15 @@ namespace UnityEngine
             Vector3 p = ToBox(point, true), h = Half;
             return (p - new Vector3(Mathf.Clamp(p.x, -h.x, h.x), Mathf.Clamp(p.y, -h.y, h.y), Mathf.Clamp(p.z, -h.z, h.z))).magnitude;
         }
+
+        // The box's world centre, its axes and its half sizes along them.
+        internal void Frame(out Vector3 c, out Vector3[] axes, out Vector3 half)
+        {
+            Quaternion q = transform.rotation;
+            c = transform.TransformPoint(center);
+            axes = new[] { q * Vector3.right, q * Vector3.up, q * Vector3.forward };
+            half = Half;
+        }
     }
 
     public class SphereCollider : Collider
@@ -96,6 +113,13 @@ namespace UnityEngine
         }
 
         internal override float DistanceTo(Vector3 point) => M.Max(0f, (point - transform.TransformPoint(center)).magnitude - WorldRadius);
+
+        internal override bool Core(out Vector3 a, out Vector3 b, out float r)
+        {
+            a = b = transform.TransformPoint(center);
+            r = WorldRadius;
+            return true;
+        }
     }
 
     // Along the local Y axis, the engine's default direction.
@@ -168,6 +192,12 @@ namespace UnityEngine
             Segment(out Vector3 a, out Vector3 b, out float r);
             return M.Max(0f, Shapes.SegmentDistance(point, a, b) - r);
         }
+
+        internal override bool Core(out Vector3 a, out Vector3 b, out float r)
+        {
+            Segment(out a, out b, out r);
+            return true;
+        }
     }
 
     internal static class Shapes
@@ -208,6 +238,67 @@ namespace UnityEngine
             Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
             return amin.x <= bmax.x + slack && bmin.x <= amax.x + slack && amin.y <= bmax.y + slack
                 && bmin.y <= amax.y + slack && amin.z <= bmax.z + slack && bmin.z <= amax.z + slack;
+        }
+
+        // Whether collider a, moved by offset, reaches into collider b (touching is not reaching in).
+        internal static bool Penetrates(Collider a, Vector3 offset, Collider b)
+        {
+            if (a.Core(out Vector3 a0, out Vector3 a1, out float r))
+            {
+                return CoreDistance(b, a0 + offset, a1 + offset) < r - 1e-4f;
+            }
+            if (b.Core(out Vector3 b0, out Vector3 b1, out r))
+            {
+                return CoreDistance(a, b0 - offset, b1 - offset) < r - 1e-4f;
+            }
+            return BoxesPenetrate((BoxCollider)a, offset, (BoxCollider)b);
+        }
+
+        // The least distance from the shape to the segment; the distance to a convex shape is
+        // convex along a segment, so a ternary search finds it.
+        private static float CoreDistance(Collider shape, Vector3 a, Vector3 b)
+        {
+            float lo = 0f, hi = 1f;
+            for (int i = 0; i < 40; i++)
+            {
+                float m1 = lo + (hi - lo) / 3f, m2 = hi - (hi - lo) / 3f;
+                if (shape.DistanceTo(Vector3.Lerp(a, b, m1)) <= shape.DistanceTo(Vector3.Lerp(a, b, m2)))
+                {
+                    hi = m2;
+                }
+                else
+                {
+                    lo = m1;
+                }
+            }
+            return shape.DistanceTo(Vector3.Lerp(a, b, (lo + hi) * 0.5f));
+        }
+
+        // Separating axes: the boxes' own axes and their cross products.
+        private static bool BoxesPenetrate(BoxCollider a, Vector3 offset, BoxCollider b)
+        {
+            a.Frame(out Vector3 ca, out Vector3[] ua, out Vector3 ha);
+            b.Frame(out Vector3 cb, out Vector3[] ub, out Vector3 hb);
+            List<Vector3> axes = new List<Vector3>(ua.Concat(ub));
+            foreach (Vector3 x in ua)
+            {
+                axes.AddRange(ub.Select(y => Vector3.Cross(x, y)));
+            }
+            Vector3 d = cb - ca - offset;
+            foreach (Vector3 axis in axes.Where(n => n.sqrMagnitude > 1e-8f))
+            {
+                Vector3 n = axis.normalized;
+                if (M.Abs(Vector3.Dot(d, n)) >= Reach(n, ua, ha) + Reach(n, ub, hb) - 1e-4f)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        private static float Reach(Vector3 n, Vector3[] u, Vector3 h)
+        {
+            return M.Abs(Vector3.Dot(n, u[0])) * h.x + M.Abs(Vector3.Dot(n, u[1])) * h.y + M.Abs(Vector3.Dot(n, u[2])) * h.z;
         }
 
         internal static bool IsUnder(Transform t, Transform root)
