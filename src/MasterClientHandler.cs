@@ -96,10 +96,8 @@ public class MasterClientHandler : Photon.MonoBehaviour {
 			});
 			return;
 		}
-		int hunters = 0;
-		// The counters are swapped relative to their names. "hunters" counts prop players and
-		// "survivors" counts hunter players, both here and in the loops below.
-		int survivors = DefaultSettings.DEBUG_START_AS_PROP ? 1 : 0;
+		int survivors = 0;
+		int hunters = DefaultSettings.DEBUG_START_AS_PROP ? 1 : 0;
 		List<PhotonPlayer> noassigement = new List<PhotonPlayer> ();
 
 		// When p_Init is true, every assigned player and CPU swaps side, for example at a restart.
@@ -108,9 +106,9 @@ public class MasterClientHandler : Photon.MonoBehaviour {
 			foreach (PhotonPlayer player in PhotonNetwork.playerList) {
 				Team team = PhotonCustomPropertiesHelper.GetPlayerTeam (player);
 				if (team == Team.hunter)
-					survivors++;
-				else if (team == Team.prop)
 					hunters++;
+				else if (team == Team.prop)
+					survivors++;
 				else
 					noassigement.Add (player);
 			}
@@ -120,10 +118,10 @@ public class MasterClientHandler : Photon.MonoBehaviour {
 					Team team  = PhotonCustomPropertiesHelper.GetPlayerTeam (player);
 					if (team == Team.hunter){
 						PhotonCustomPropertiesHelper.SetPlayerTeam (player, Team.prop);
-						hunters++;
+						survivors++;
 					}else if (team == Team.prop){
 						PhotonCustomPropertiesHelper.SetPlayerTeam (player, Team.hunter);
-						survivors++;
+						hunters++;
 					}else
 						noassigement.Add (player);
 				}else{
@@ -145,12 +143,12 @@ public class MasterClientHandler : Photon.MonoBehaviour {
 		for (int i = 0; i < noassigement.Count; i++) {
 			PhotonPlayer player = noassigement [i];
 			if (hunters + survivors < PhotonNetwork.room.MaxPlayers) {
-				if (hunters < survivors) {
+				if (survivors < hunters) {
 					PhotonCustomPropertiesHelper.SetPlayerTeam (player, Team.prop);
-					hunters++;
+					survivors++;
 				} else {
 					PhotonCustomPropertiesHelper.SetPlayerTeam (player, Team.hunter);
-					survivors++;
+					hunters++;
 				}
 			}
 		}
@@ -301,15 +299,14 @@ public class MasterClientHandler : Photon.MonoBehaviour {
 			return;
 		}
 		int[] alivePlayer = GameHandler.Instance.GetAlivePlayers ();
-		int survivorAlive = alivePlayer [0]; int hunterAlive = alivePlayer [1];
-		// GetAlivePlayers returns the hunter count at index 0 and the prop count at index 1, so, as
-		// in MasterCheckTeams, the names are swapped: survivorAlive counts hunters and hunterAlive
-		// props. One side reaching zero ends the game only when DEBUG_ENDGAMEALONE is set.
+		int hunterAlive = alivePlayer [0]; int survivorAlive = alivePlayer [1];
+		// GetAlivePlayers returns the hunter count at index 0 and the prop count at index 1.
+		// One side reaching zero ends the game only when DEBUG_ENDGAMEALONE is set.
 		if (hunterAlive == 0 && survivorAlive == 0) {
 			GameHandler.Instance.PrepareEndGame (Team.none);
-		} else if (hunterAlive == 0 && DefaultSettings.DEBUG_ENDGAMEALONE) {
-			GameHandler.Instance.PrepareEndGame (Team.hunter);
 		} else if (survivorAlive == 0 && DefaultSettings.DEBUG_ENDGAMEALONE) {
+			GameHandler.Instance.PrepareEndGame (Team.hunter);
+		} else if (hunterAlive == 0 && DefaultSettings.DEBUG_ENDGAMEALONE) {
 			GameHandler.Instance.PrepareEndGame (Team.prop);
 		}
 	}
