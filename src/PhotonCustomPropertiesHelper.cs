@@ -195,10 +195,10 @@ public static class PhotonCustomPropertiesHelper
             }
             else if (actor is CPUActor)
             {
-                var hisTeam = PhotonCustomPropertiesHelper.GetPlayerTeam(PhotonNetwork.player);
+                var myTeam = PhotonCustomPropertiesHelper.GetPlayerTeam(PhotonNetwork.player);
                 // CPU teams are stored as enum names, so this compares against the local team's
                 // ToString.
-                return ((actor as CPUActor).CPUPlayerData.Team == hisTeam.ToString());
+                return ((actor as CPUActor).CPUPlayerData.Team == myTeam.ToString());
             }
         }
         catch (System.Exception)
@@ -313,7 +313,7 @@ public static class PhotonCustomPropertiesHelper
         var cpuPlayers = PhotonCustomPropertiesHelper.GetCPUPlayers();
         // Adds two CPUs when the actor count is even and one when it is odd; with the flag off it
         // always adds one. For example 4 actors give 2, and 5 give 1.
-        var amns = makeEvenWithPlayerList ? ((GameHandler.Instance.Actors.Count % 2 == 0) ? 2 : 1 ) : 1;
+        var amount = makeEvenWithPlayerList ? ((GameHandler.Instance.Actors.Count % 2 == 0) ? 2 : 1 ) : 1;
         Vector2 hunterPropCount = PhotonCustomPropertiesHelper.HunterPropCount(cpuPlayers);
         List<Team> cpuPlayerTeams = new List<Team>() { Team.hunter, Team.prop };
         int startingIndex = 0;
@@ -326,22 +326,22 @@ public static class PhotonCustomPropertiesHelper
 
         var addedPlayers = new List<CPUPlayerData>();
 
-        for (int i = 0; i < amns; i++)
+        for (int i = 0; i < amount; i++)
         {
-            var cpua = new CPUPlayerData();
-            cpua.GUID = System.Guid.NewGuid().ToString();
+            var cpuPlayer = new CPUPlayerData();
+            cpuPlayer.GUID = System.Guid.NewGuid().ToString();
             // IDs are negative, apart from the players' IDs, and come from the list length plus
             // one, so after removals a new CPU can reuse an existing ID.
-            cpua.ID = -(cpuPlayers.CPUPlayerList.Count + 1);
-            cpua.Name = RandomUserData.GetRandomUsername();
-            cpua.Team = cpuPlayerTeams[startingIndex].ToString();
-            cpua.Flag = RandomUserData.GetRandomFlag();
+            cpuPlayer.ID = -(cpuPlayers.CPUPlayerList.Count + 1);
+            cpuPlayer.Name = RandomUserData.GetRandomUsername();
+            cpuPlayer.Team = cpuPlayerTeams[startingIndex].ToString();
+            cpuPlayer.Flag = RandomUserData.GetRandomFlag();
             // Alternates teams so a two-CPU add puts one on each side.
             startingIndex++;
             startingIndex %= cpuPlayerTeams.Count;
 
-            addedPlayers.Add(cpua);
-            cpuPlayers.CPUPlayerList.Add(cpua);
+            addedPlayers.Add(cpuPlayer);
+            cpuPlayers.CPUPlayerList.Add(cpuPlayer);
         }
 
         // The whole CPU list is written back as one JSON string, replacing the previous list.
@@ -353,7 +353,7 @@ public static class PhotonCustomPropertiesHelper
     public static List<CPUPlayerData> RemoveCPUPlayers(bool makeEvenWithPlayerList = true)
     {
         var cpuPlayers = PhotonCustomPropertiesHelper.GetCPUPlayers();
-        var amns = makeEvenWithPlayerList ? ((GameHandler.Instance.Actors.Count % 2 == 0) ? 2 : 1) : 1;
+        var amount = makeEvenWithPlayerList ? ((GameHandler.Instance.Actors.Count % 2 == 0) ? 2 : 1) : 1;
         Vector2 hunterPropCount = PhotonCustomPropertiesHelper.HunterPropCount(cpuPlayers);
         List<Team> cpuPlayerTeams = new List<Team>() { Team.hunter, Team.prop };
         int startingIndex = 0;
@@ -365,8 +365,8 @@ public static class PhotonCustomPropertiesHelper
         var removedPlayers = new List<CPUPlayerData>();
 
         // Never removes more CPUs than exist, so an empty list removes nothing.
-        amns = Mathf.Clamp(amns, 0, cpuPlayers.CPUPlayerList.Count);
-        for (int i = 0; i < amns; i++)
+        amount = Mathf.Clamp(amount, 0, cpuPlayers.CPUPlayerList.Count);
+        for (int i = 0; i < amount; i++)
         {
             // Always takes the last CPU regardless of team; the team index is advanced but not
             // used to pick.
@@ -406,7 +406,7 @@ public static class PhotonCustomPropertiesHelper
 
             // Overflow past the room's capacity; zero or negative means nothing is removed. For
             // example 3 CPUs plus 8 players in a 10-slot room gives 1.
-            int amns = cpuCountPlusPlayers - PhotonNetwork.room.MaxPlayers;
+            int amount = cpuCountPlusPlayers - PhotonNetwork.room.MaxPlayers;
 
             Vector2 hunterPropCount = PhotonCustomPropertiesHelper.HunterPropCount(cpuPlayers);
             List<Team> cpuPlayerTeams = new List<Team>() { Team.hunter, Team.prop };
@@ -419,11 +419,11 @@ public static class PhotonCustomPropertiesHelper
 
             var removedPlayers = new List<CPUPlayerData>();
 
-            amns = Mathf.Clamp(amns, 0, cpuPlayers.CPUPlayerList.Count);
-            for (int i = 0; i < amns; i++)
+            amount = Mathf.Clamp(amount, 0, cpuPlayers.CPUPlayerList.Count);
+            for (int i = 0; i < amount; i++)
             {
                 // If the chosen team has no CPUs left, the list's last CPU, of the other team, takes
-                // the slot, so amns CPUs are removed.
+                // the slot, so amount CPUs are removed.
                 var cpuActor = cpuPlayers.CPUPlayerList.Where(cpup => cpup.Team == cpuPlayerTeams[startingIndex].ToString()).LastOrDefault()
                     ?? cpuPlayers.CPUPlayerList.LastOrDefault();
                 if (cpuActor == null)
