@@ -449,32 +449,32 @@ public class GameHandler : Photon.MonoBehaviour
             for (int x = 0; x < players.Count; x++)
             {
 
-                float score = 0, score2 = 0;
-                Team team = Team.none, team2 = Team.none;
-                ExitGames.Client.Photon.Hashtable t = players[y].customProperties;
-                if (t.ContainsKey("score"))
+                float score = 0, otherScore = 0;
+                Team team = Team.none, otherTeam = Team.none;
+                ExitGames.Client.Photon.Hashtable customProps = players[y].customProperties;
+                if (customProps.ContainsKey("score"))
                 {
-                    score = (float)t["score"];
+                    score = (float)customProps["score"];
                 }
-                if (t.ContainsKey("team"))
+                if (customProps.ContainsKey("team"))
                 {
-                    team = (Team)t["team"];
+                    team = (Team)customProps["team"];
                 }
-                t = players[x].customProperties;
-                if (t.ContainsKey("score"))
+                customProps = players[x].customProperties;
+                if (customProps.ContainsKey("score"))
                 {
-                    score2 = (float)t["score"];
+                    otherScore = (float)customProps["score"];
                 }
-                if (t.ContainsKey("team"))
+                if (customProps.ContainsKey("team"))
                 {
-                    team2 = (Team)t["team"];
+                    otherTeam = (Team)customProps["team"];
                 }
 
-                if ((score > score2) || ((byte)team == p_WinningTeam) && ((byte)team2 != p_WinningTeam))
+                if ((score > otherScore) || ((byte)team == p_WinningTeam) && ((byte)otherTeam != p_WinningTeam))
                 {
-                    PhotonPlayer t2 = players[y];
+                    PhotonPlayer temp = players[y];
                     players[y] = players[x];
-                    players[x] = t2;
+                    players[x] = temp;
                 }
             }
         }
@@ -584,13 +584,13 @@ public class GameHandler : Photon.MonoBehaviour
     /// </summary>
     public int[] GetAlivePlayers()
     {
-        List<Player> mPlayers = new List<Player>();
-        mPlayers.AddRange(FindObjectsOfType<Player>());
+        List<Player> players = new List<Player>();
+        players.AddRange(FindObjectsOfType<Player>());
 
-        int alivePlayers = 0, hunters = 0;
-        for (int i = 0; i < mPlayers.Count; i++)
+        int survivors = 0, hunters = 0;
+        for (int i = 0; i < players.Count; i++)
         {
-            Player player = mPlayers[i];
+            Player player = players[i];
             if (player.IsDead()) continue;
             if (player is PlayerHunter)
             {
@@ -598,13 +598,13 @@ public class GameHandler : Photon.MonoBehaviour
             }
             else if (player is PlayerSurvivor)
             {
-                alivePlayers++;
+                survivors++;
             }
         }
 
         Team team = PhotonCustomPropertiesHelper.GetPlayerTeam(PhotonNetwork.player);
 
-        return new int[] { hunters, alivePlayers };
+        return new int[] { hunters, survivors };
     }
 
 
