@@ -233,14 +233,14 @@ public class SystemHandeler : MonoBehaviour {
 	/// <summary>
 	/// Returns 3 below PingGreen, 2 below PingYellow, otherwise 1.
 	/// </summary>
-	public short GetPingStrength(int m_Ping)
+	public short GetPingStrength(int p_Ping)
 	{//Red
 		short val = 1;
-		if(m_Ping < DefaultSettings.PingGreen)
+		if(p_Ping < DefaultSettings.PingGreen)
 		{//Green
 			val = 3;
 		}
-		else if(m_Ping < DefaultSettings.PingYellow)
+		else if(p_Ping < DefaultSettings.PingYellow)
 		{//Yellow
 			val = 2;
 		}
@@ -278,9 +278,9 @@ public class SystemHandeler : MonoBehaviour {
                 // lowercased before saving.
                 if (N != null && N["country_code2"] != null && Preferences.Instance != null)
                 {
-                    string __code = N["country_code2"].ToString().Replace("\"", string.Empty).ToLower();
-                    Debug.Log("SystemHandler => Received country code: " + __code);
-                    Preferences.Instance.SaveCountryCode(__code);
+                    string countryCode = N["country_code2"].ToString().Replace("\"", string.Empty).ToLower();
+                    Debug.Log("SystemHandler => Received country code: " + countryCode);
+                    Preferences.Instance.SaveCountryCode(countryCode);
                 }
             }
         }
