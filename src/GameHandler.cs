@@ -330,8 +330,8 @@ public class GameHandler : Photon.MonoBehaviour
 
         // Colours depend on the viewer: to a hunter, props show in the enemy colour and hunters in
         // the ally colour; to anyone else it is the other way round.
-        Color32 allyColor = (Color32)DefaultSettings.ChatColors[(myTeam != Team.hunter) ? DefaultSettings.ChatAllyColor : DefaultSettings.ChatEnemyColor];
-        Color32 enemyColor = (Color32)DefaultSettings.ChatColors[(myTeam == Team.hunter) ? DefaultSettings.ChatAllyColor : DefaultSettings.ChatEnemyColor];
+        Color32 allyColor = DefaultSettings.ChatColors[(myTeam != Team.hunter) ? DefaultSettings.ChatAllyColor : DefaultSettings.ChatEnemyColor];
+        Color32 enemyColor = DefaultSettings.ChatColors[(myTeam == Team.hunter) ? DefaultSettings.ChatAllyColor : DefaultSettings.ChatEnemyColor];
 
         string nickNameKilled = PhotonCustomPropertiesHelper.GetPlayerDisplayName(p_PlayerKilledGUID);
         string nickNameKilledBy = PhotonCustomPropertiesHelper.GetPlayerDisplayName(p_PlayerKilledByGUID);

@@ -166,7 +166,7 @@ public class SystemHandeler : MonoBehaviour {
         else
         {
             // At 1000 and above, kilometres are rounded to two decimals, so 1234 gives "1.23km".
-            distance = System.Math.Round((float)p_Distance / 1000f, 2) + "km";
+            distance = System.Math.Round(p_Distance / 1000f, 2) + "km";
         }
 
         return distance;
@@ -180,8 +180,8 @@ public class SystemHandeler : MonoBehaviour {
         if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
             // Screen inches come from pixels divided by dpi; the result is the diagonal.
-            float screenWidth = (float)Screen.width / (float)Screen.dpi;
-            float screenHeight = (float)Screen.height / (float)Screen.dpi;
+            float screenWidth = Screen.width / Screen.dpi;
+            float screenHeight = Screen.height / Screen.dpi;
             size = Mathf.Sqrt(Mathf.Pow(screenWidth, 2.0f) + Mathf.Pow(screenHeight, 2.0f));
         }
 

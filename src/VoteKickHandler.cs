@@ -136,7 +136,7 @@ public class VoteKickHandler : Photon.MonoBehaviour
         Vector3 l_BackgroundSize = m_Background.bounds.size;
         for (int i = 0; i < m_VoteKickInfos[l_VoteType].maxVotes; i++)
         {
-            SpriteRenderer l_VoteIcon = ((SpriteRenderer)Instantiate(m_VoteIconPrefab)).GetComponent<SpriteRenderer>();
+            SpriteRenderer l_VoteIcon = Instantiate(m_VoteIconPrefab).GetComponent<SpriteRenderer>();
             l_VoteIcon.transform.parent = m_VoteHolder;
             Vector3 l_TrimmedSize = l_VoteIcon.bounds.size;
             float l_Diff = (l_BackgroundSize.x + l_TrimmedSize.x) / (m_VoteKickInfos[l_VoteType].maxVotes + 1);
