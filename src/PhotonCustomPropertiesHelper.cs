@@ -123,8 +123,7 @@ public static class PhotonCustomPropertiesHelper
             }
             else if (guidActor is CPUActor)
             {
-                var name = (guidActor as CPUActor).CPUPlayerData.Name;
-                return name;
+                return (guidActor as CPUActor).CPUPlayerData.Name;
             }
         }
         // Actors that are neither GameActor nor CPUActor also land here.
@@ -169,8 +168,7 @@ public static class PhotonCustomPropertiesHelper
             {
                 // Enum.Parse throws on a null or unknown team string; callers here do not catch
                 // it.
-                var team = (Team)System.Enum.Parse(typeof(Team), (p as CPUActor).CPUPlayerData.Team);
-                return team;
+                return (Team)System.Enum.Parse(typeof(Team), (p as CPUActor).CPUPlayerData.Team);
             }
         }
         return Team.none;
@@ -459,8 +457,7 @@ public static class PhotonCustomPropertiesHelper
             // The CPU list lives in the room properties as a JSON string under this key.
             var json = PhotonNetwork.room.CustomProperties.ContainsKey(CPUPLAYERSESSIONDATAPROPERTY) ? PhotonNetwork.room.CustomProperties[CPUPLAYERSESSIONDATAPROPERTY] : null;
             // A missing entry yields an empty session, so callers can add to it directly.
-            var data = json == null ? new CPUPlayerSessionData() : JsonUtility.FromJson<CPUPlayerSessionData>((string)json);
-            return data;
+            return json == null ? new CPUPlayerSessionData() : JsonUtility.FromJson<CPUPlayerSessionData>((string)json);
         }
         catch (System.Exception e)
         {

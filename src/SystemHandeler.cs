@@ -316,9 +316,7 @@ public class SystemHandeler : MonoBehaviour {
 
 	public void OpenFeedback()
 	{
-		string feedbackURL = DefaultSettings.FeedbackURL;
-
-		Application.OpenURL(feedbackURL);
+		Application.OpenURL(DefaultSettings.FeedbackURL);
 	}
 
 	public string GetServerVersionCheckURL()
