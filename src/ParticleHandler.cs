@@ -60,7 +60,7 @@ public class ParticleHandler : MonoBehaviour {
 	/// Instantiates the effect prefab and sets its quality.
 	/// </summary>
 	private void SpawnParticle (ParticleEffect p_Particle, Vector3 p_Position, Quaternion p_Rotation) {
-		ParticleEffect go = Instantiate (p_Particle, p_Position, p_Rotation) as ParticleEffect;
+		ParticleEffect go = Instantiate (p_Particle, p_Position, p_Rotation);
 		go.SetQuality (m_Quality);
 		// Each effect is destroyed after 3 seconds, so longer effects get cut off.
 		Destroy (go.gameObject, 3f);

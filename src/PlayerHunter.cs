@@ -380,7 +380,7 @@ public class PlayerHunter : Player
             float rot = Mathf.Atan2(dir.y, dir.x);
 
             // Turns the hunter to face from the socket toward the ground point on the xz plane.
-            m_GrenadeWantedRotation = Quaternion.Euler(0, ((float)(((rot) * Mathf.Rad2Deg)) + 90) * -1, 0);
+            m_GrenadeWantedRotation = Quaternion.Euler(0, (rot * Mathf.Rad2Deg + 90) * -1, 0);
             m_GrenadePoint = gHit.point;
 
             // The throw starts only when the world raycast finds a point to aim at.

@@ -104,7 +104,7 @@ public class PlayerNetwork : Photon.MonoBehaviour
             /* Send Our Rotation */
             p_Stream.SendNext(transform.rotation);
             /* Send Our Target Look Point */
-            p_Stream.SendNext(m_ObservedPlayer is PlayerHunter ? ((PlayerHunter)m_ObservedPlayer).GetLookPoint() : Vector3.zero);
+            p_Stream.SendNext(m_ObservedPlayer is PlayerHunter ? m_ObservedPlayer.GetLookPoint() : Vector3.zero);
             /* Send Player NavMesh Speed */
             p_Stream.SendNext(m_Agent != null ? m_Agent.velocity : m_RigidBody == null ? Vector3.zero : m_RigidBody.velocity);
             /* Send Network Time. ( Ping + Latency ). */
