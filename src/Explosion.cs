@@ -26,7 +26,7 @@ public class Explosion : Photon.MonoBehaviour
 
             // Owner IDs already damaged; a player with several colliders in the sphere is hit only
             // once.
-            List<int> damages = new List<int>();
+            List<int> damagedOwnerIDs = new List<int>();
             for (int i = 0; i < players.Length; i++)
             {
                 Player p = players[i].GetComponent<Player>();
@@ -38,9 +38,9 @@ public class Explosion : Photon.MonoBehaviour
                     // looked up and damaged instead of whatever Player sits on this collider.
                     p = GameHandler.Instance.GetPlayerByOwnerID(pt.GetPlayerID());
                 }
-                if (p != null && !damages.Contains(p.GetOwnerID()))
+                if (p != null && !damagedOwnerIDs.Contains(p.GetOwnerID()))
                 {
-                    damages.Add(p.GetOwnerID());
+                    damagedOwnerIDs.Add(p.GetOwnerID());
 
                     float damage = 0.0f;
                     float distance = Vector3.Distance(transform.position, p.transform.position);

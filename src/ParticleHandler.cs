@@ -60,9 +60,9 @@ public class ParticleHandler : MonoBehaviour {
 	/// Instantiates the effect prefab and sets its quality.
 	/// </summary>
 	private void SpawnParticle (ParticleEffect p_Particle, Vector3 p_Position, Quaternion p_Rotation) {
-		ParticleEffect go = Instantiate (p_Particle, p_Position, p_Rotation);
-		go.SetQuality (m_Quality);
+		ParticleEffect effect = Instantiate (p_Particle, p_Position, p_Rotation);
+		effect.SetQuality (m_Quality);
 		// Each effect is destroyed after 3 seconds, so longer effects get cut off.
-		Destroy (go.gameObject, 3f);
+		Destroy (effect.gameObject, 3f);
 	}
 }

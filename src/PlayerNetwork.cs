@@ -61,13 +61,13 @@ public class PlayerNetwork : Photon.MonoBehaviour
             Vector3 vMoveTo;
 
             /* Ping */
-            float m_Ping        = PhotonNetwork.GetPing() * 0.001f;
+            float ping          = PhotonNetwork.GetPing() * 0.001f;
 
             /* Time since the last package. */
-            float m_Latency     = (float)(PhotonNetwork.time - m_LastPackageTimeStamp);
+            float latency       = (float)(PhotonNetwork.time - m_LastPackageTimeStamp);
 
             /* Time is Predicted */
-            float timePredicted = m_Ping + m_Latency;
+            float timePredicted = ping + latency;
 
             /* Predict Future Position. ( X + Y + Z ) Multiplied By Seconds Expected For The Package To Arrive. */
             Vector3 predictionPos = m_RealPosition + (m_Speed * timePredicted);
