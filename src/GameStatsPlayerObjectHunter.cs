@@ -23,16 +23,16 @@ public class GameStatsPlayerObjectHunter : GameStatsPlayerObject
         ExitGames.Client.Photon.Hashtable scores = customProperties.ContainsKey("scores") ? (ExitGames.Client.Photon.Hashtable)customProperties["scores"] : new ExitGames.Client.Photon.Hashtable();
 
         //games
-        UpdatePlayerStat(m_GamesPlayedRenderer, scores, 3);
+        UpdatePlayerStat(m_GamesPlayedRenderer, scores, (byte)PlayerStat.hunter_gamesPlayed);
 
         //seconds played
-        UpdatePlayerStat(m_TimePlayedRenderer, scores, 4, Format.Time);
+        UpdatePlayerStat(m_TimePlayedRenderer, scores, (byte)PlayerStat.hunter_secondsPlayed, Format.Time);
 
         //kills
-        UpdatePlayerStat(m_KillsRenderer, scores, 0);
+        UpdatePlayerStat(m_KillsRenderer, scores, (byte)PlayerStat.hunter_propsKilled);
 
         //accuracy
-        UpdateAccuracy((int)(scores.ContainsKey((byte)1) ? scores[(byte)1] : 0), (int)(scores.ContainsKey((byte)2) ? scores[(byte)2] : 0));
+        UpdateAccuracy((int)(scores.ContainsKey((byte)PlayerStat.hunter_shotsFired) ? scores[(byte)PlayerStat.hunter_shotsFired] : 0), (int)(scores.ContainsKey((byte)PlayerStat.hunter_shotsHit) ? scores[(byte)PlayerStat.hunter_shotsHit] : 0));
    }
 
     public override void UpdateComponents(CPUPlayerData cpuPlayer)
@@ -51,23 +51,23 @@ public class GameStatsPlayerObjectHunter : GameStatsPlayerObject
             ExitGames.Client.Photon.Hashtable scores = new ExitGames.Client.Photon.Hashtable();
 
             // Same byte keys as a networked hunter's scores so UpdatePlayerStat reads both alike.
-            scores.Add((byte)3, savedCPUPlayerData.HunterGamesPlayed);
-            scores.Add((byte)4, savedCPUPlayerData.HunterSecondsPlayed);
-            scores.Add((byte)0, savedCPUPlayerData.HunterPropsKilled);
-            scores.Add((byte)1, savedCPUPlayerData.HunterShotsFired);
-            scores.Add((byte)2, savedCPUPlayerData.HunterShotsHit);
+            scores.Add((byte)PlayerStat.hunter_gamesPlayed, savedCPUPlayerData.HunterGamesPlayed);
+            scores.Add((byte)PlayerStat.hunter_secondsPlayed, savedCPUPlayerData.HunterSecondsPlayed);
+            scores.Add((byte)PlayerStat.hunter_propsKilled, savedCPUPlayerData.HunterPropsKilled);
+            scores.Add((byte)PlayerStat.hunter_shotsFired, savedCPUPlayerData.HunterShotsFired);
+            scores.Add((byte)PlayerStat.hunter_shotsHit, savedCPUPlayerData.HunterShotsHit);
 
             //games
-            UpdatePlayerStat(m_GamesPlayedRenderer, scores, 3);
+            UpdatePlayerStat(m_GamesPlayedRenderer, scores, (byte)PlayerStat.hunter_gamesPlayed);
 
             //seconds played
-            UpdatePlayerStat(m_TimePlayedRenderer, scores, 4, Format.Time);
+            UpdatePlayerStat(m_TimePlayedRenderer, scores, (byte)PlayerStat.hunter_secondsPlayed, Format.Time);
 
             //kills
-            UpdatePlayerStat(m_KillsRenderer, scores, 0);
+            UpdatePlayerStat(m_KillsRenderer, scores, (byte)PlayerStat.hunter_propsKilled);
 
             //accuracy
-            UpdateAccuracy((int)(scores.ContainsKey((byte)1) ? scores[(byte)1] : 0), (int)(scores.ContainsKey((byte)2) ? scores[(byte)2] : 0));
+            UpdateAccuracy((int)(scores.ContainsKey((byte)PlayerStat.hunter_shotsFired) ? scores[(byte)PlayerStat.hunter_shotsFired] : 0), (int)(scores.ContainsKey((byte)PlayerStat.hunter_shotsHit) ? scores[(byte)PlayerStat.hunter_shotsHit] : 0));
         }
     }
 	#endregion

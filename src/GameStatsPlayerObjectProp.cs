@@ -24,19 +24,19 @@ public class GameStatsPlayerObjectProp : GameStatsPlayerObject
         ExitGames.Client.Photon.Hashtable scores = customProperties.ContainsKey("scores") ? (ExitGames.Client.Photon.Hashtable)customProperties["scores"] : new ExitGames.Client.Photon.Hashtable();
 
 		//games
-        UpdatePlayerStat(m_GamesPlayedRenderer, scores, 9);
+        UpdatePlayerStat(m_GamesPlayedRenderer, scores, (byte)PlayerStat.survivor_gamesPlayed);
 
 		//seconds played
-        UpdatePlayerStat(m_TimePlayedRenderer, scores, 10, Format.Time);
+        UpdatePlayerStat(m_TimePlayedRenderer, scores, (byte)PlayerStat.survivor_secondsPlayed, Format.Time);
 
         //deaths
-        UpdatePlayerStat(m_DeathsRenderer, scores, 11);
+        UpdatePlayerStat(m_DeathsRenderer, scores, (byte)PlayerStat.survivor_deaths);
 
         //seconds alive
-        UpdatePlayerStat(m_TimeAliveRenderer, scores, 8, Format.Time);
+        UpdatePlayerStat(m_TimeAliveRenderer, scores, (byte)PlayerStat.survivor_secondsSurvived, Format.Time);
 
         //distance traveled
-        UpdatePlayerStat(m_DistanceTraveledRenderer, scores, 7, Format.Distance);
+        UpdatePlayerStat(m_DistanceTraveledRenderer, scores, (byte)PlayerStat.survivor_unitsTraveled, Format.Distance);
    }
 	 
     public override void UpdateComponents(CPUPlayerData cpuPlayer)
@@ -54,26 +54,26 @@ public class GameStatsPlayerObjectProp : GameStatsPlayerObject
             ExitGames.Client.Photon.Hashtable scores = new ExitGames.Client.Photon.Hashtable();
 
             // Same byte keys as a networked prop's scores so UpdatePlayerStat reads both alike.
-            scores.Add((byte)9, savedCPUPlayerData.SurvivorGamesPlayed);
-            scores.Add((byte)10, savedCPUPlayerData.SurvivorSecondsPlayed);
-            scores.Add((byte)11, savedCPUPlayerData.SurvivorDeaths);
-            scores.Add((byte)8, savedCPUPlayerData.SurvivorSecondsSurvived);
-            scores.Add((byte)7, savedCPUPlayerData.SurvivorDistanceTraveled);
+            scores.Add((byte)PlayerStat.survivor_gamesPlayed, savedCPUPlayerData.SurvivorGamesPlayed);
+            scores.Add((byte)PlayerStat.survivor_secondsPlayed, savedCPUPlayerData.SurvivorSecondsPlayed);
+            scores.Add((byte)PlayerStat.survivor_deaths, savedCPUPlayerData.SurvivorDeaths);
+            scores.Add((byte)PlayerStat.survivor_secondsSurvived, savedCPUPlayerData.SurvivorSecondsSurvived);
+            scores.Add((byte)PlayerStat.survivor_unitsTraveled, savedCPUPlayerData.SurvivorDistanceTraveled);
 
             //games
-            UpdatePlayerStat(m_GamesPlayedRenderer, scores, 9);
+            UpdatePlayerStat(m_GamesPlayedRenderer, scores, (byte)PlayerStat.survivor_gamesPlayed);
 
             //seconds played
-            UpdatePlayerStat(m_TimePlayedRenderer, scores, 10, Format.Time);
+            UpdatePlayerStat(m_TimePlayedRenderer, scores, (byte)PlayerStat.survivor_secondsPlayed, Format.Time);
 
             //deaths
-            UpdatePlayerStat(m_DeathsRenderer, scores, 11);
+            UpdatePlayerStat(m_DeathsRenderer, scores, (byte)PlayerStat.survivor_deaths);
 
             //seconds alive
-            UpdatePlayerStat(m_TimeAliveRenderer, scores, 8, Format.Time);
+            UpdatePlayerStat(m_TimeAliveRenderer, scores, (byte)PlayerStat.survivor_secondsSurvived, Format.Time);
 
             //distance traveled
-            UpdatePlayerStat(m_DistanceTraveledRenderer, scores, 7, Format.Distance);
+            UpdatePlayerStat(m_DistanceTraveledRenderer, scores, (byte)PlayerStat.survivor_unitsTraveled, Format.Distance);
         }
     }
 	#endregion
