@@ -155,7 +155,7 @@ public class ChatFlashHandler : MonoBehaviour {
     void PublishMessage(ChatMessage p_Message) {
         // Messages that arrive while the flash content is hidden are dropped.
         if (ChatUIHandler.Instance.m_FlashContent.activeSelf) {
-            TextWrapper t_Text = (TextWrapper)Instantiate(m_TextPrefab);
+            TextWrapper t_Text = Instantiate(m_TextPrefab);
             t_Text.transform.SetParent(m_MessagesHolder.transform);
             t_Text.transform.localScale = m_TextPrefab.transform.localScale;
             t_Text.WrapText(p_Message.ToString(), true);

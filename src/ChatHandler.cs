@@ -124,16 +124,16 @@ public class ChatHandler : MonoBehaviour {
 		//player 2 team
 		Team p2team = PhotonCustomPropertiesHelper.GetPlayerTeam(PhotonPlayer.Find(p_PlayerID));
 
-		Color32 colorType = (Color32)DefaultSettings.ChatColors[DefaultSettings.ChatNeutralColor];
+		Color32 colorType = DefaultSettings.ChatColors[DefaultSettings.ChatNeutralColor];
 		if (p2team != Team.none)
 		{
 			if (myTeam == p2team || (myTeam == Team.none && p2team == Team.prop))
 			{
-				colorType = (Color32)DefaultSettings.ChatColors[DefaultSettings.ChatAllyColor];
+				colorType = DefaultSettings.ChatColors[DefaultSettings.ChatAllyColor];
 			}
 			else
 			{
-				colorType = (Color32)DefaultSettings.ChatColors[DefaultSettings.ChatEnemyColor];
+				colorType = DefaultSettings.ChatColors[DefaultSettings.ChatEnemyColor];
 			}
 		}
 

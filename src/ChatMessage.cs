@@ -41,13 +41,13 @@ public class ChatMessage {
 			if (!privateMessage)
 			{
 				if(PhotonCustomPropertiesHelper.GetPlayerTeam(PhotonPlayer.Find(senderPhotonID)) == PhotonCustomPropertiesHelper.GetPlayerTeam(PhotonNetwork.player))
-					chatColorType = (UnityEngine.Color32)DefaultSettings.ChatColors[DefaultSettings.ChatAllyColor];
+					chatColorType = DefaultSettings.ChatColors[DefaultSettings.ChatAllyColor];
 				else
-					chatColorType = (UnityEngine.Color32)DefaultSettings.ChatColors[DefaultSettings.ChatEnemyColor];
+					chatColorType = DefaultSettings.ChatColors[DefaultSettings.ChatEnemyColor];
 			}
 			else
 			{
-				chatColorType = (UnityEngine.Color32)DefaultSettings.ChatColors[DefaultSettings.ChatPrivateColor];
+				chatColorType = DefaultSettings.ChatColors[DefaultSettings.ChatPrivateColor];
 			}
 
 			string chatColor = SystemHandeler.Instance.RGBToHex(chatColorType);

@@ -242,7 +242,7 @@ public class GUIPositioner : MonoBehaviour
         float width = height * Camera.main.aspect;
 
         Vector2 targetSize = new Vector2(width, height);
-        Vector2 parentSize = (Vector2)GetComponent<Renderer>().bounds.size;
+        Vector2 parentSize = GetComponent<Renderer>().bounds.size;
 
         Vector3 targetScale = transform.localScale;
 
