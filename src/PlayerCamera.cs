@@ -224,8 +224,8 @@ public class PlayerCamera : MonoBehaviour
         /* For check */
         foreach (KeyValuePair<Transform, Material[]> keyPair in m_ObscuredObjects)
         {
-            // True means the object is still obscuring, despite the name.
-            bool l_Unobscure = false;
+            // True means the object is still obscuring.
+            bool l_StillObscuring = false;
 
             /* Check if the obstacle is still in the way, */
             for (int i = 0; i < l_Obj.Count; i++)
@@ -236,12 +236,12 @@ public class PlayerCamera : MonoBehaviour
                 if ((l_CurRenderer != null && l_Obj[i].transform == keyPair.Key) ||
                     (l_CurRenderer == null && l_Obj[i].transform.parent == keyPair.Key))
                 {
-                    l_Unobscure = true;
+                    l_StillObscuring = true;
                 }
             }
 
             /* If it isnt anymore in the path, the material can be unfaded. */
-            if (!l_Unobscure)
+            if (!l_StillObscuring)
             {
                 Renderer l_CurRenderer = keyPair.Key.GetComponent<Renderer>();
 
