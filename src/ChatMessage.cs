@@ -79,10 +79,10 @@ public class ChatMessage {
 
 	public static byte[] Serialize(object p_Object)
 	{
-		ChatMessage text = p_Object as ChatMessage;
+		ChatMessage chatMessage = p_Object as ChatMessage;
 
-		byte[] senderBytes = Protocol.Serialize(text.sender);
-		byte[] messageBytes = Protocol.Serialize(text.message);
+		byte[] senderBytes = Protocol.Serialize(chatMessage.sender);
+		byte[] messageBytes = Protocol.Serialize(chatMessage.message);
 		byte[] result = new byte[senderBytes.Length + 4 + messageBytes.Length + 4 + 4 + 4 + 2 + 4];
 		
 		int worker = 0;
@@ -94,9 +94,9 @@ public class ChatMessage {
 		Array.Copy(messageBytes, 0, result, worker, messageBytes.Length);
 		worker += messageBytes.Length;
 		
-		Protocol.Serialize(text.colorType, result, ref worker);
-		Protocol.Serialize(text.senderPhotonID, result, ref worker);
-		Protocol.Serialize(text.privateMessage ? (short) 1 : (short) 0, result, ref worker);
+		Protocol.Serialize(chatMessage.colorType, result, ref worker);
+		Protocol.Serialize(chatMessage.senderPhotonID, result, ref worker);
+		Protocol.Serialize(chatMessage.privateMessage ? (short) 1 : (short) 0, result, ref worker);
 
 		return result;
 	}
