@@ -54,7 +54,7 @@ public class EveryplayOverlayHandler : MonoBehaviour, TouchAction
 		{
 			if (m_Instance == null)
 			{
-				m_Instance = FindObjectOfType<EveryplayOverlayHandler>() as EveryplayOverlayHandler;
+				m_Instance = FindObjectOfType<EveryplayOverlayHandler>();
 			}
 			return m_Instance;
 		}
