@@ -93,7 +93,7 @@ public class EveryplayOverlayHandler : MonoBehaviour, TouchAction
 			{
 				// Toggles the icon once per second, so it is shown for one second and hidden for
 				// the next.
-				if (Time.time - m_IndicatorAnimationTimer > 1.0f)
+				if (Time.time - m_IndicatorAnimationTimer > INDICATOR_ANIMATION_DELAY)
 				{
 					m_IndicatiorIcon.enabled = !m_IndicatiorIcon.enabled;
 					m_IndicatorAnimationTimer = Time.time;
