@@ -6,10 +6,6 @@ using UnityEngine;
 /// </summary>
 public class AdHandler : MonoBehaviour
 {
-    public AdHandler()
-    {
-    }
-
     private static AdHandler m_Instance;
 
     private const float INTERSTITIAL_DELAY = 15f;
