@@ -42,30 +42,30 @@ public class AdHandler : MonoBehaviour
 
     public string GetBannerID()
     {
-        string str = null;
+        string bannerId = null;
         if (!this.m_IsTablet)
         {
-            str = DefaultSettings.ADAndroidBannerPhone;
+            bannerId = DefaultSettings.ADAndroidBannerPhone;
         }
         else
         {
-            str = DefaultSettings.ADAndroidBannerTablet;
+            bannerId = DefaultSettings.ADAndroidBannerTablet;
         }
-        return str;
+        return bannerId;
     }
 
     public string GetInterstitialID()
     {
-        string str = null;
+        string interstitialId = null;
         if (!this.m_IsTablet)
         {
-            str = DefaultSettings.ADAndroidInterstitialPhone;
+            interstitialId = DefaultSettings.ADAndroidInterstitialPhone;
         }
         else
         {
-            str = DefaultSettings.ADAndroidInterstitialTablet;
+            interstitialId = DefaultSettings.ADAndroidInterstitialTablet;
         }
-        return str;
+        return interstitialId;
     }
 
 
@@ -204,7 +204,7 @@ public class AdHandler : MonoBehaviour
         MoPubManager.OnRewardedVideoLeavingApplicationEvent -= onRewardedVideoLeavingApplicationEvent;
     }
 
-    private void MoPubManager_OnSdkInitializedEvent(string obj)
+    private void MoPubManager_OnSdkInitializedEvent(string adUnitId)
     {
         _sdkReady = true;
         // The -1 is the "never shown" value that IsInterstitialTimerExpired checks for, so the
