@@ -45,14 +45,14 @@ namespace Hunts4Props.Controllers
                     return 1;
                 }
 
-                Version variable = obj as Version;
-                if (variable == null)
+                Version other = obj as Version;
+                if (other == null)
                 {
                     throw new Exception("Object is not a Version");
                 }
 
                 string _This = Get();
-                string _Compare = variable.Get();
+                string _Compare = other.Get();
                 string[] aa = _This.Split('.');
                 string[] bb = _Compare.Split('.');
 
