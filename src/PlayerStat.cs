@@ -1,6 +1,6 @@
 /// <summary>
 /// The name is the PlayerPrefs key and the byte value the key in the "scores" property, which the
-/// stats rows read by number.
+/// stats rows read.
 /// </summary>
 public enum PlayerStat : byte
 {
