@@ -12,7 +12,7 @@ public class AdHandler : MonoBehaviour
 
     private bool m_BannerShowing;
 
-    private float m_InterstitialDelay;
+    private float m_InterstitialShownTime;
 
     private bool m_IsTablet;
 
@@ -118,7 +118,7 @@ public class AdHandler : MonoBehaviour
             MoPubAndroid.ShowInterstitialAd(GetInterstitialID());
             // The timer starts when the ad is shown, not when it is dismissed, so a long ad uses
             // up part of the 15 seconds.
-            this.m_InterstitialDelay = Time.time;
+            this.m_InterstitialShownTime = Time.time;
         }
     }
 
@@ -134,11 +134,11 @@ public class AdHandler : MonoBehaviour
 
     private bool IsInterstitialTimerExpired()
     {
-        // A negative m_InterstitialDelay means no interstitial has been shown since the SDK
+        // A negative m_InterstitialShownTime means no interstitial has been shown since the SDK
         // started, so the first one is never held back. Otherwise more than 15 seconds must have
         // passed since the last show. Shown at 100s, it is ready again only once Time.time passes
         // 115s.
-        return this.m_InterstitialDelay < 0f || Time.time - this.m_InterstitialDelay > INTERSTITIAL_DELAY;
+        return this.m_InterstitialShownTime < 0f || Time.time - this.m_InterstitialShownTime > INTERSTITIAL_DELAY;
     }
 
     #endregion
@@ -209,7 +209,7 @@ public class AdHandler : MonoBehaviour
         _sdkReady = true;
         // The -1 is the "never shown" value that IsInterstitialTimerExpired checks for, so the
         // first interstitial skips the wait.
-        m_InterstitialDelay = -1.0f;
+        m_InterstitialShownTime = -1.0f;
         // This must be set before LoadBanner and LoadInterstitial below, because the ID getters
         // read it. Until then they return phone IDs.
         m_IsTablet = SystemHandeler.Instance.IsTablet(6);

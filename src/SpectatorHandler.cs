@@ -16,7 +16,7 @@ public class SpectatorHandler : Photon.MonoBehaviour, TouchAction {
 
 	private bool m_Enabled;
 	private List<Player> m_Players;
-	private int m_CurrentSpectatedPlayerID;
+	private int m_CurrentSpectatedPlayerIndex;
 	private Team m_MyTeam;
 
 	public void Start () {
@@ -39,23 +39,23 @@ public class SpectatorHandler : Photon.MonoBehaviour, TouchAction {
 		// Tries each player at most once, starting from the one after the current player. If none
 		// qualify, the camera ends up on the last index tried.
 		for (int i=0;i<m_Players.Count;i++) {
-			m_CurrentSpectatedPlayerID++;
-			if (m_CurrentSpectatedPlayerID >= m_Players.Count)
-				m_CurrentSpectatedPlayerID = 0;
+			m_CurrentSpectatedPlayerIndex++;
+			if (m_CurrentSpectatedPlayerIndex >= m_Players.Count)
+				m_CurrentSpectatedPlayerIndex = 0;
 			if (DefaultSettings.GameSpectatorHuntersOnly) {
-				if (!m_Players[m_CurrentSpectatedPlayerID].IsDead() && m_Players[m_CurrentSpectatedPlayerID] is PlayerHunter) {
+				if (!m_Players[m_CurrentSpectatedPlayerIndex].IsDead() && m_Players[m_CurrentSpectatedPlayerIndex] is PlayerHunter) {
 					break;
 				}
 			} else {
-				if (!m_Players[m_CurrentSpectatedPlayerID].IsDead() && (m_MyTeam == Team.none || 
-				                                                        (m_MyTeam == Team.hunter && m_Players[m_CurrentSpectatedPlayerID] is PlayerHunter) || 
-				                                                        (m_MyTeam == Team.prop && m_Players[m_CurrentSpectatedPlayerID] is PlayerSurvivor)))
+				if (!m_Players[m_CurrentSpectatedPlayerIndex].IsDead() && (m_MyTeam == Team.none || 
+				                                                           (m_MyTeam == Team.hunter && m_Players[m_CurrentSpectatedPlayerIndex] is PlayerHunter) || 
+				                                                           (m_MyTeam == Team.prop && m_Players[m_CurrentSpectatedPlayerIndex] is PlayerSurvivor)))
 				{
 					break;
 				}
 			}
 		}
-		Camera.main.transform.GetComponent<PlayerCamera> ().SetTargetLerp (m_Players [m_CurrentSpectatedPlayerID]);
+		Camera.main.transform.GetComponent<PlayerCamera> ().SetTargetLerp (m_Players [m_CurrentSpectatedPlayerIndex]);
 	}
 
 	/// <summary>
