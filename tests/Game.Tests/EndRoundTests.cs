@@ -6,10 +6,12 @@ using static HostRun;
 
 public class EndRoundTests
 {
-    // After the early start is confirmed: a 3 s countdown, the hunters' 15 s wait, the 3-minute
-    // round, 2 s before the end screen, 10 s of end screen, then the 10 s restart window.
-    private const string ToEndScreen = ToRound + "wait 203; ";
-    private const string ToRestart = ToRound + "wait 213; ";
+    // After the early start is confirmed: a 3 s countdown, the hunters' 15 s wait, a one-minute
+    // round that the props win on time (the CPU hunter kills one CPU prop, the other outlives it),
+    // 2 s before the end screen, 10 s of end screen, then the 10 s restart window.
+    private const string OneMinuteRound = "DefaultDuration=1";
+    private const string ToEndScreen = ToRound + "wait 83; ";
+    private const string ToRestart = ToRound + "wait 93; ";
 
     // As a prop: to the Crate at (6, 0, 6) beside the Bench a CPU prop hides as, or to the far
     // Barrel at (-10, 0, 6), and into its shape; self-destructing is allowed 10 s into the hunt.
@@ -65,17 +67,17 @@ public class EndRoundTests
     [Fact]
     public void CpuHunterWaitsThenPatrolsChasesAPropItSeesAndShootsIt()
     {
-        string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 106; show; wait 1; show; wait 1; tap StatsButton; show");
+        string output = HostRun.Run(ToRound + "wait 17; show; wait 10; show; wait 18; show; wait 1; show; wait 1; tap StatsButton; show");
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=GameStarting ", shows[1]);
         Assert.Contains("avatar: dancingcat10 at (-4.0, 1.0, -12.0) hunter", shows[1]);
         Assert.Contains("gameState=Game ", shows[2]);
         Assert.Contains("avatar: dancingcat10 at (-22.0, 1.0, -37.5) hunter", shows[2]);
-        Assert.Contains("avatar: dancingcat10 at (-39.7, 1.0, -12.7) hunter\n  health 100, facing 5\n", shows[3]);
-        Assert.Contains("avatar: yelloweagle74 at (-37.7, 1.0, 10.3) prop\n  health 100,", shows[3]);
-        Assert.Contains("avatar: dancingcat10 at (-31.3, 1.0, 1.8) hunter", shows[4]);
-        Assert.Contains("avatar: yelloweagle74 at (-24.5, 1.0, 3.2) prop\n  health 50,", shows[4]);
+        Assert.Contains("avatar: dancingcat10 at (-15.4, 1.0, 16.8) hunter\n  health 100, facing 159\n", shows[3]);
+        Assert.Contains("avatar: PlayerSurvivor(Clone) at (-10.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Barrel\n", shows[3]);
+        Assert.Contains("avatar: dancingcat10 at (-10.5, 1.0, 7.4) hunter", shows[4]);
+        Assert.Contains("avatar: yelloweagle74 at (-9.1, 1.0, 7.0) prop\n  health 50,", shows[4]);
         Assert.Contains("text: dancingcat10  [HunterPlayer2/NameRenderer]", shows[5]);
         Assert.Matches(@"text: [1-9]\d?%  \[HunterPlayer2/AccuracyRenderer\]", shows[5]);
     }
@@ -90,6 +92,17 @@ public class EndRoundTests
         Assert.Contains("avatar: quickcat21 at (-8.0, 1.0, -1.0) hunter", shows[1]);
         Assert.Contains("text: 50  [HealthPanel/HealthAmountTextMesh]", shows[1]);
         Assert.Contains("text: <color=#FD3F13>quickcat21</color> killed <color=#00C0FF>Player</color>", shows[2]);
+    }
+
+    [Fact]
+    public void CpuHuntersShootACpuPropDeadAndWinTheRound()
+    {
+        // After the player, the hunters stop beside the CPU prop and kill it, long before the timer.
+        string output = HostRun.Run(ToRound + "wait 41; show", null, "--set", AsProp);
+
+        string show = HostRun.Shows(output)[1];
+        Assert.Contains("gameState=GameEnding ", show);
+        Assert.Contains("text: <color=#FD3F13>quickcat21</color> killed <color=#00C0FF>yelloweagle74</color>", show);
     }
 
     [Fact]
@@ -149,7 +162,7 @@ public class EndRoundTests
     [Fact]
     public void PropsWinWhenTheRoundTimerRunsOut()
     {
-        string output = HostRun.Run(ToRound + "wait 197; show; wait 2; show; wait 2; show");
+        string output = HostRun.Run(ToRound + "wait 77; show; wait 2; show; wait 2; show", null, "--set", OneMinuteRound);
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("gameState=Game ", shows[1]);
@@ -164,8 +177,10 @@ public class EndRoundTests
     [Fact]
     public void APropThePlayerIsDisguisedAsWhenTheTimeRunsOutIsShownAgainForTheNextRound()
     {
-        // A one-minute round, which the player outlives to take the Barrel's shape at its end.
-        string output = HostRun.Run(ToRound + "wait 4; drag LeftJoystick 24 118 0.2; wait 70; tap ActionButton; show; wait 16; show", null, "--set", AsProp, "--set", "DefaultDuration=1");
+        // A one-minute round of hunters whose shots do no harm, which the player outlives to take
+        // the Barrel's shape at its end.
+        string output = HostRun.Run(ToRound + "wait 4; drag LeftJoystick 24 118 0.2; wait 70; tap ActionButton; show; wait 16; show", null,
+            "--set", AsProp, "--set", OneMinuteRound, "--set", "PlayerHunterFireDamageClose=0", "--set", "PlayerHunterFireDamageFar=0");
 
         string[] shows = HostRun.Shows(output);
         Assert.Contains("at (-10.0, 1.0, 6.0) prop\n  health 100, facing 0, disguised as Barrel\n", shows[1]);
@@ -176,13 +191,13 @@ public class EndRoundTests
     [Fact]
     public void EndScreenListsEachActorsLifetimeStatsAndATapOnARowOpensItsKillsAndDeaths()
     {
-        string output = HostRun.Run(ToEndScreen + "show; tap HunterPlayer1/WrapperButton; show");
+        string output = HostRun.Run(ToEndScreen + "show; tap HunterPlayer1/WrapperButton; show", null, "--set", OneMinuteRound);
 
         string[] shows = HostRun.Shows(output);
         Assert.Equal(4, Regex.Matches(shows[1], @"text: \S+  \[(Hunter|Prop)Player\d/NameRenderer\]").Count);
         Assert.Contains("text: Player  [HunterPlayer1/NameRenderer]", shows[1]);
         Assert.Contains("text: 1  [HunterPlayer1/GamesPlayedRenderer]", shows[1]);
-        Assert.Matches(@"text: 3:\d\d  \[HunterPlayer1/TimePlayedRenderer\]", shows[1]);
+        Assert.Matches(@"text: 1:\d\d  \[HunterPlayer1/TimePlayedRenderer\]", shows[1]);
         Assert.Matches(@"text: \d+  \[HunterPlayer1/KillsRenderer\]", shows[1]);
         Assert.Matches(@"text: \d+%  \[HunterPlayer1/AccuracyRenderer\]", shows[1]);
         Assert.Contains("text: 1  [PropPlayer1/GamesPlayedRenderer]", shows[1]);
@@ -196,7 +211,7 @@ public class EndRoundTests
     [Fact]
     public void RestartSwapsTheTeamsAndStartsTheNextRoundOnceEveryoneIsReady()
     {
-        string output = HostRun.Run(ToRestart + "show; tap LobbyStartGameButton; show; wait 1; show; wait 5; show");
+        string output = HostRun.Run(ToRestart + "show; tap LobbyStartGameButton; show; wait 1; show; wait 5; show", null, "--set", OneMinuteRound);
 
         string[] shows = HostRun.Shows(output);
         Assert.Matches(@"room: \S+ 1/10 closed .*gameState=GameRestart ", shows[1]);
@@ -213,7 +228,7 @@ public class EndRoundTests
     [Fact]
     public void RestartWindowEndingWithNobodyReadyGoesBackToAnOpenLobby()
     {
-        string output = HostRun.Run(ToRestart + "wait 10; show");
+        string output = HostRun.Run(ToRestart + "wait 10; show", null, "--set", OneMinuteRound);
 
         string show = HostRun.Shows(output)[1];
         Assert.Matches(@"room: \S+ 1/10 open .*gameState=Lobby ", show);
@@ -225,7 +240,7 @@ public class EndRoundTests
     public void ReadyTappedInTheRestartWindowsLastFrameIsIgnoredOnceTheLobbyHasReopened()
     {
         // The ready report comes back from the server in the frame after the window closed.
-        string output = HostRun.Run(ToRestart + "wait 7; tap LobbyStartGameButton; show; wait 1; show");
+        string output = HostRun.Run(ToRestart + "wait 6.95; tap LobbyStartGameButton; show; wait 1; show", null, "--set", OneMinuteRound);
 
         string[] shows = HostRun.Shows(output);
         Assert.Matches(@"room: \S+ 1/10 open .*gameState=Lobby ", shows[1]);
@@ -239,21 +254,21 @@ public class EndRoundTests
     {
         string prefs = Path.GetTempFileName();
 
-        HostRun.Run(ToEndScreen, prefs);
+        HostRun.Run(ToEndScreen, prefs, "--set", OneMinuteRound);
         string saved = File.ReadAllText(prefs);
-        string second = HostRun.Run(ToLobby + "wait 3; show; tap LobbyStartGameButton; tap GreenButton; wait 203", prefs);
+        string second = HostRun.Run(ToLobby + "wait 3; show; tap LobbyStartGameButton; tap GreenButton; wait 45", prefs);
 
         Assert.Contains("i GamesPlayed 1\n", saved);
-        Assert.Contains("i SecondsPlayed 180\n", saved);
+        Assert.Contains("i SecondsPlayed 60\n", saved);
         Assert.Contains("i hunter_gamesPlayed 1\n", saved);
-        Assert.Matches(@"i hunter_secondsPlayed 1\d\d\n", saved);
+        Assert.Matches(@"i hunter_secondsPlayed 7\d\n", saved);
         Assert.All(System.Enum.GetNames(typeof(PlayerStat)), name => Assert.Contains("i " + name + " ", saved));
         string lobby = HostRun.Shows(second)[1];
         Assert.Contains("text: 1  [HunterPlayer1/GamesPlayedRenderer]", lobby);
-        Assert.Matches(@"text: 3:\d\d  \[HunterPlayer1/TimePlayedRenderer\]", lobby);
+        Assert.Matches(@"text: 1:\d\d  \[HunterPlayer1/TimePlayedRenderer\]", lobby);
         Assert.Contains("i GamesPlayed 2\n", File.ReadAllText(prefs));
-        // The hunters win the second round, of three against three, after 110 s.
-        Assert.Contains("i SecondsPlayed 290\n", File.ReadAllText(prefs));
+        // The hunters win the second round, of three against three, after 20 s.
+        Assert.Contains("i SecondsPlayed 80\n", File.ReadAllText(prefs));
         Assert.Contains("i hunter_gamesPlayed 2\n", File.ReadAllText(prefs));
     }
 

@@ -53,12 +53,13 @@ public class MatchTests
     [Fact]
     public void KillLineFlashesAndFadesWhileTheWindowIsClosedAndTheKilledRowFades()
     {
-        string output = HostRun.Run(BehindTheCrate + "wait 26; hold 640,200 3.5; show; wait 1.9; show; wait 1; show; tap StatsButton; show", null, "--set", AsProp);
+        // A CPU hunter shoots the player dead at its spawn, while the CPU prop lives on.
+        string output = HostRun.Run(ToRound + "wait 19; show; wait 1.9; show; wait 1; show; tap StatsButton; show", null, "--set", AsProp);
 
         string[] shows = HostRun.Shows(output);
-        Assert.Contains("text: <color=#00C0FF>Player</color> has committed suicide" + Flash + "\n", shows[1]);
-        Assert.Matches(@"has committed suicide  \[FlashText\(Clone\)/Text\] \(faded 0\.\d\d\)", shows[2]);
-        Assert.DoesNotContain("suicide", shows[3]);
+        Assert.Contains("text: <color=#FD3F13>quickcat21</color> killed <color=#00C0FF>Player</color>" + Flash + "\n", shows[1]);
+        Assert.Matches(@"killed <color=#00C0FF>Player</color>  \[FlashText\(Clone\)/Text\] \(faded 0\.\d\d\)", shows[2]);
+        Assert.DoesNotContain("killed", shows[3]);
         Assert.Contains("text: Player  [PropPlayer1/NameRenderer] (faded 0.25)", shows[4]);
     }
 

@@ -9,8 +9,8 @@ namespace UnityEngine.AI
         public Vector3 position { get; internal set; }
     }
 
-    // No baked mesh here: the walkable ground is the static (no rigidbody) solid colliders on the
-    // Default layer.
+    // No baked mesh here: the walkable ground is the static (no rigidbody, no agent) solid colliders
+    // on the Default layer.
     public static class NavMesh
     {
         // The point of the ground's top surfaces nearest to the source, within maxDistance; on
@@ -33,11 +33,13 @@ namespace UnityEngine.AI
             return float.IsFinite(hit.position.x);
         }
 
+        // A collider is level ground unless it belongs to a body: an object with a Rigidbody or,
+        // as agents keep apart through their avoidance, a NavMeshAgent.
         internal static bool Baked(Collider c)
         {
             for (Transform t = c.transform; t != null; t = t.parent)
             {
-                if (t.GetComponent<Rigidbody>() != null)
+                if (t.GetComponent<Rigidbody>() != null || t.GetComponent<NavMeshAgent>() != null)
                 {
                     return false;
                 }
@@ -119,7 +121,8 @@ namespace UnityEngine.AI
 
         // As in the engine, bodies do not rest inside each other: the step is not taken when it
         // brings one of the agent's solid colliders into a solid collider of another body (an
-        // object with a Rigidbody) that it was not already in. The collider in the way, or null.
+        // object with a Rigidbody or a NavMeshAgent) that it was not already in. The collider in
+        // the way, or null.
         private Collider Blocker(Vector3 step)
         {
             List<Collider> own = Physics.OwnColliders(transform, false).FindAll(c => !c.isTrigger);
